@@ -1,0 +1,12 @@
+namespace GarteMex.Logic.Controllers
+{
+    /// <summary>
+    /// Connection lifecycle of a controller, reported through IController.State.
+    /// </summary>
+    public enum ControllerState
+    {
+        Disconnected,
+        Connected,
+        Transfering
+    }
+}

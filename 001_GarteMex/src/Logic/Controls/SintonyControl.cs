@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using GarteMex.Logic.Records;
+
+namespace GarteMex.Logic.Controls
+{
+	/// <summary>
+	/// Record set for the Sintony device type, with 128 records.
+	/// </summary>
+	public class SintonyControl : Control<SintonyRecord>
+	{
+		protected override ushort RecordCount => 128;
+
+		public override ControlType ControlType => ControlType.Sintony;
+
+		public SintonyControl() { }
+		internal SintonyControl(IEnumerable<SintonyRecord> records) : base(records) { }
+		internal SintonyControl(IControl control, IEnumerable<SintonyRecord> records) : base(control, records) { }
+	}
+}
