@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 
 using Xt.Data;
+using Buffer = Xt.Data.Buffer;
 
 
 namespace Xt.Protocols.Modbus.Connections

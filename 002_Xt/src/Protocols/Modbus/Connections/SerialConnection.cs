@@ -4,6 +4,7 @@ using System.IO.Ports;
 using System.Threading.Tasks;
 
 using Xt.Data;
+using Buffer = Xt.Data.Buffer;
 
 
 namespace Xt.Protocols.Modbus.Connections

@@ -5,6 +5,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 
 using Xt.Data;
+using Buffer = Xt.Data.Buffer;
 
 
 namespace Xt.Protocols.Modbus.Connections

@@ -1,6 +1,7 @@
 using System;
 
 using Xt.Data;
+using Buffer = Xt.Data.Buffer;
 
 
 namespace Xt.Protocols.Modbus.Messages

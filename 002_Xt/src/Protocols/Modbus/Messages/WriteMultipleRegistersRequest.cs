@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Xt.Data;
+using Buffer = Xt.Data.Buffer;
 using Xt.Helpers;
 
 

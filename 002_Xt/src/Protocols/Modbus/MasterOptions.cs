@@ -1,7 +1,7 @@
 using System;
-using Alsarix.Protocols.Modbus.Transports;
+using Xt.Protocols.Modbus.Transports;
 
-namespace Alsarix.Protocols.Modbus
+namespace Xt.Protocols.Modbus
 {
     /// <summary>
     /// Each unset field leaves the corresponding default of Master in place.

@@ -1,7 +1,7 @@
-using Alsarix.Data;
-using Alsarix.Protocols.Modbus.Errors;
+using Xt.Data;
+using Xt.Protocols.Modbus.Errors;
 
-namespace Alsarix.Protocols.Modbus.Transports
+namespace Xt.Protocols.Modbus.Transports
 {
     public class IpTransportHeader
     {

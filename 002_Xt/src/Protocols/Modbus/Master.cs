@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Alsarix.Protocols.Modbus.Connections;
-using Alsarix.Protocols.Modbus.Messages;
-using Alsarix.Protocols.Modbus.Transports;
+using Xt.Protocols.Modbus.Connections;
+using Xt.Protocols.Modbus.Messages;
+using Xt.Protocols.Modbus.Transports;
 
-namespace Alsarix.Protocols.Modbus
+namespace Xt.Protocols.Modbus
 {
     /// <summary>
     /// Class that manages

@@ -1,12 +1,12 @@
 using System;
 using System.IO;
 using System.Threading;
-using Alsarix.Data;
-using Alsarix.Protocols.Modbus.Errors;
-using Alsarix.Protocols.Modbus.Messages;
-using Buffer = Alsarix.Data.Buffer;
+using Xt.Data;
+using Xt.Protocols.Modbus.Errors;
+using Xt.Protocols.Modbus.Messages;
+using Buffer = Xt.Data.Buffer;
 
-namespace Alsarix.Protocols.Modbus
+namespace Xt.Protocols.Modbus
 {
     /// <summary>
     /// This class packs a request sent by the master,

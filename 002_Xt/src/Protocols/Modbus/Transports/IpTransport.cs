@@ -1,12 +1,12 @@
 using System;
 using System.Collections.Generic;
-using Alsarix.Data;
-using Alsarix.Protocols.Modbus.Connections;
-using Alsarix.Protocols.Modbus.Errors;
-using Alsarix.Protocols.Modbus.Messages;
-using Buffer = Alsarix.Data.Buffer;
+using Xt.Data;
+using Xt.Protocols.Modbus.Connections;
+using Xt.Protocols.Modbus.Errors;
+using Xt.Protocols.Modbus.Messages;
+using Buffer = Xt.Data.Buffer;
 
-namespace Alsarix.Protocols.Modbus.Transports
+namespace Xt.Protocols.Modbus.Transports
 {
     /// <summary>
     /// Class that manages the creation, validation, parsing,

@@ -1,6 +1,6 @@
 using System;
 
-namespace Alsarix.Protocols.Modbus
+namespace Xt.Protocols.Modbus
 {
     /// <summary>
     /// Event data that carries only the transaction the event is about.

@@ -1,7 +1,7 @@
 using System;
-using Alsarix.Protocols.Modbus.Messages;
+using Xt.Protocols.Modbus.Messages;
 
-namespace Alsarix.Protocols.Modbus
+namespace Xt.Protocols.Modbus
 {
     /// <summary>
     /// Settings for a transaction built from a Request instance with any customized settings.
