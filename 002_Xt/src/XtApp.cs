@@ -23,6 +23,10 @@ namespace Xt
         {
             // Injects the application services.
             ServiceInjector.InjectServices();
+
+            // Unhandled exceptions on any thread end in Crash.
+            DispatcherUnhandledException += (s, e) => Crash(ThreadKind.UI, e.Exception);
+            AppDomain.CurrentDomain.UnhandledException += (s, e) => Crash(ThreadKind.Background, e.ExceptionObject as Exception);
         }
         #endregion
 
