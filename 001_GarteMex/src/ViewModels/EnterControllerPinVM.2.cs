@@ -1,35 +1,17 @@
+using System;
 using System.Collections.Generic;
-using System.Windows.Input;
-using Xt.Mvvm;
+using System.Linq;
 
 namespace GarteMex.ViewModels
 {
     /// <summary>
     /// Dialog that collects the device PIN as bytes; OK only closes it with a true result.
     /// </summary>
-    public class EnterControllerPinVM : DialogViewModel
+    public partial class EnterControllerPinVM
     {
-        private readonly RelayCommand okCmd;
-        private IEnumerable<byte> controllerPin;
-
-        public ICommand OkCmd => okCmd;
-
-        public IEnumerable<byte> ControllerPin
-        {
-            get { return controllerPin; }
-            set { controllerPin = value; OnPropertyChanged(nameof(ControllerPin)); }
-        }
-
-        public EnterControllerPinVM()
-        {
-            okCmd = new RelayCommand(Ok);
-        }
-
-        private void Ok(object parameter)
-        {
-            // The PIN is not checked here; the caller reads ControllerPin after the dialog returns
-            // true.
-            DialogResult = true;
-        }
+        /// <summary>
+        /// The PIN typed in hex, one byte per digit: "543210" gives { 5, 4, 3, 2, 1, 0 }.
+        /// </summary>
+        public IEnumerable<byte> ControllerPin => pin?.Select(digit => Convert.ToByte(digit.ToString(), 16)).ToArray();
     }
 }

@@ -6,7 +6,7 @@ namespace GarteMex.ViewModels
     /// <summary>
     /// ViewModel of <see cref="Views.EnterControllerPinV"/>
     /// </summary>
-    public class EnterControllerPinVM : DialogViewModel
+    public partial class EnterControllerPinVM : DialogViewModel
     {
         #region Variables
 

@@ -37,6 +37,7 @@ namespace GarteMex.ViewModels
         private IList<ControlRecordVM> clipboard = new List<ControlRecordVM>();
         private IController controller;
         private IDataProcessor processor;
+        private ControlType controllerType, processorType;
         private IControl control;
         private IControllerFactory controllerFactory = new ControllerFactory();
         private IProcessorFactory procFactory = new ProcessorFactory();
@@ -298,19 +299,7 @@ namespace GarteMex.ViewModels
             // verify control modified before deleting its data
             if (!CheckModified()) return;
 
-            // if controller is not disconnected, then DISCONNECT first
-            if (controller != null)
-            {
-                // The controller is disconnected before disposal; the result of Disconnect is
-                // ignored and disposal happens either way.
-                if (controller.State != ControllerState.Disconnected)
-                {
-                    if (!controller.Disconnect()) { }
-                }
-
-                controller.Dispose();
-                controller = null;
-            }
+            ReleaseController();
             // The processor is dropped too, so a later controller type gets a matching processor.
             processor = null;
             control = null;
@@ -612,19 +601,22 @@ namespace GarteMex.ViewModels
 
         private void WriteControl(object parameter)
         {
-            // The processor is created on first use for the current ControlType and then kept
-            // until Close.
+            // The processor is created on first use for the loaded control's type and then kept
+            // while that type stays loaded.
             VerifyProcessor();
 
             // GalaxySiaQuery controllers need a PIN in the processor before the control can be
             // turned into data.
-            if (Settings.Default.ControlType == ControlType.GalaxySiaQuery)
+            if (TransferType == ControlType.GalaxySiaQuery)
             {
                 var dlg = new EnterControllerPinVM();
                 var res = dlgSrvc.ShowDialog(this, dlg);
                 if (res != true) return;
                 processor.ControllerPin = dlg.ControllerPin;
             }
+
+            // The edited grid rows are copied back into the control first, as Save does.
+            UpdateControl();
 
             var avm = new AsyncVM(Resources.ProcessingData);
             var task = avm.Execute(() => processor.ProcessControl(control, avm.CancellationToken));
@@ -905,6 +897,28 @@ namespace GarteMex.ViewModels
         #region VerifyController / VerifyProcessor
 
         /// <summary>
+        /// The type every transfer works with: the loaded control's, else the one chosen in Settings.
+        /// </summary>
+        private ControlType TransferType => control?.ControlType ?? Settings.Default.ControlType;
+
+        private void ReleaseController()
+        {
+            // if controller is not disconnected, then DISCONNECT first
+            if (controller != null)
+            {
+                // The controller is disconnected before disposal; the result of Disconnect is
+                // ignored and disposal happens either way.
+                if (controller.State != ControllerState.Disconnected)
+                {
+                    if (!controller.Disconnect()) { }
+                }
+
+                controller.Dispose();
+                controller = null;
+            }
+        }
+
+        /// <summary>
         /// Instantiates required controller object.
         /// </summary>
         private void VerifyController()
@@ -913,16 +927,19 @@ namespace GarteMex.ViewModels
         }
 
         /// <summary>
-        /// Creates the controller once for the current ControlType and copies in the DeviceId of
+        /// Creates the controller once for the loaded control's type and copies in the DeviceId of
         /// the loaded control each time. With autoConnect set, a disconnected controller is
         /// connected through a transfer dialog, and false is returned unless that dialog returns
         /// true.
         /// </summary>
         private bool VerifyController(bool autoConnect)
         {
+            // A controller made for another type is released first.
+            if (controller != null && controllerType != TransferType) ReleaseController();
             if (controller == null)
             {
-                controller = controllerFactory.CreateController(Settings.Default.ControlType);
+                controllerType = TransferType;
+                controller = controllerFactory.CreateController(controllerType);
             }
 
             if (control != null)
@@ -941,9 +958,10 @@ namespace GarteMex.ViewModels
 
         private void VerifyProcessor()
         {
-            if (processor == null)
+            if (processor == null || processorType != TransferType)
             {
-                processor = procFactory.CreateProcessor(Settings.Default.ControlType);
+                processorType = TransferType;
+                processor = procFactory.CreateProcessor(processorType);
             }
         }
 

@@ -27,7 +27,7 @@ namespace GarteMex.ViewModels
 
         #region Constructors
 
-        public TransferVM(IController controller, Action<IController> method, string caption)
+        public TransferVM(IController controller, Action<IController> method = null, string caption = null)
         {
             // Only controller is checked; a null method is allowed and means connect only, then
             // close with true.

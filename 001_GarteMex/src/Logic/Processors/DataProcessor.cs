@@ -115,7 +115,7 @@ namespace GarteMex.Logic.Processors
         /// </summary>
         /// <param name="bits">An array of eight bits.</param>
         /// <returns>A byte based on the <paramref name="bits"/> array.</returns>
-        protected static byte GetByte(bool[] bits)
+        protected static byte GetByte(params bool[] bits)
         {
             byte b = 0;
 

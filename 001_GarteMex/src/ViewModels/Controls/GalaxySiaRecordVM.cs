@@ -527,5 +527,20 @@ namespace GarteMex.ViewModels.Controls
             // was not already None.
             Function = GalaxySiaFunction.None;
         }
+
+        /// <summary>
+        /// Every function stops at its maximum, and None has a maximum of 0, so it never changes.
+        /// </summary>
+        public override void Increment()
+        {
+            ushort numMax = 0;
+            switch (record.Function)
+            {
+                case GalaxySiaFunction.Line: numMax = Logic.Processors.GalaxySiaProcessor.LineCount; break;
+                case GalaxySiaFunction.Group: numMax = Logic.Processors.GalaxySiaProcessor.GroupCount; break;
+                case GalaxySiaFunction.Output: numMax = Logic.Processors.GalaxySiaProcessor.OutputCount; break;
+            }
+            if (record.Number < numMax) record.Number++;
+        }
     }
 }

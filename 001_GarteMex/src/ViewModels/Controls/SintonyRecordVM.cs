@@ -16,11 +16,11 @@ namespace GarteMex.ViewModels.Controls
         /// GetRange is not shown, so only the upper counts are given here; the same limits 16, 464
         /// and 154 are written again in Increment and must be changed together with these.
         /// </summary>
-        private static readonly ushort[] ledNrRng = GetRange(128);
-        private static readonly ushort[] partitionRng = GetRange(16);
-        private static readonly ushort[] subNrRng = GetRange(8);
-        private static readonly ushort[] inputRng = GetRange(464);
-        private static readonly ushort[] outputRng = GetRange(154);
+        private static readonly ushort[] ledNrRng = GetRange(Logic.Processors.SintonyProcessor.LedNr);
+        private static readonly ushort[] partitionRng = GetRange(Logic.Processors.SintonyProcessor.PartitionNr);
+        private static readonly ushort[] subNrRng = GetRange(Logic.Processors.SintonyProcessor.SubpartitionNr);
+        private static readonly ushort[] inputRng = GetRange(Logic.Processors.SintonyProcessor.InputNr);
+        private static readonly ushort[] outputRng = GetRange(Logic.Processors.SintonyProcessor.OutputNr);
 
         /// <summary>
         /// Enum.GetValues returns the values sorted by their underlying numbers, not in declaration
