@@ -72,7 +72,7 @@ namespace GarteMex.ViewModels
         private void GoToWebsite(object parameter)
         {
             // Opens the full URL from the setting, not just the host shown in Website.
-            Process.Start(new ProcessStartInfo(GarteMex.Properties.Settings.Default.WebsiteUrl));
+            Process.Start(new ProcessStartInfo(GarteMex.Properties.Settings.Default.WebsiteUrl) { UseShellExecute = true });
         }
 
         #endregion
