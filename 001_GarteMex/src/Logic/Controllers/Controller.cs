@@ -76,7 +76,7 @@ namespace GarteMex.Logic.Controllers
 			// AckCondition.
 			if (ModelID != null)
 			{
-				byte[] modelId = Encoding.Default.GetBytes(ModelID);
+				byte[] modelId = Encoding.Latin1.GetBytes(ModelID);
 				_idCond = buff => buff.ContainsSequence(modelId);
 			}
 
@@ -96,7 +96,9 @@ namespace GarteMex.Logic.Controllers
 			transferWrk.ProgressChanged += (s, e) => TransferProgressChanged?.Invoke(this, e);
 			transferWrk.RunWorkerCompleted += (s, e) =>
 			{
-				// Back to Connected even after an error or cancel, so a new transfer can start.
+				// Back to Connected and to the ACK condition even after an error or cancel, so a new
+				// transfer can start.
+				bufferCond = null;
 				State = ControllerState.Connected;
 				byte[] result = !e.Cancelled && e.Error == null ? e.Result as byte[] : null;
 				var tcae = new TransferCompletedEventArgs(result, e.Error, e.Cancelled);

@@ -40,7 +40,7 @@ namespace GarteMex.Logic.Controllers
         /// Mask as gap and length pairs: read 0x00000–0x01000, then 0x20000–0x40000, and so on;
         /// trailing zero pairs give empty ranges.
         /// </summary>
-        protected override IEnumerable<UInt32> MemoryMask => new[] { 0x00000u, 0x01000u, 0x1f000u, 0x00020u, 0x0ffe0u, 0x00040u, 0x0ff80u, 0x00010u, 0x0fff0u, 0x00000u, 0x00000u };
+        protected override IEnumerable<UInt32> MemoryMask => new[] { 0x00000u, 0x01000u, 0x1f000u, 0x00020u, 0x0ffe0u, 0x00040u, 0x0ffc0u, 0x00010u, 0x0fff0u, 0x00000u, 0x00000u };
 	
 		protected override Byte[] CreateReadQuery(Int32 address)
 		{

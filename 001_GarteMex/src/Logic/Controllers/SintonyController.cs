@@ -17,9 +17,9 @@ namespace GarteMex.Logic.Controllers
         private readonly Byte[] initSequence = new Byte[] { 0x02, 0xff, 0x07, 0x00, 0x00, 0x00, 0x25, 0x80, 0x00, 0xfa, 0x01, 0x9f };
 
 		/// <summary>
-		/// The expected model reply is compared as text decoded with the system default encoding.
+		/// The expected model reply is kept as text, one char for each byte (Latin1).
 		/// </summary>
-		protected override String ModelID => Encoding.Default.GetString(new Byte[] { 0x02, 0x00, 0x07, 0x55, 0x11, 0x00, 0x00, 0x00, 0x00, 0x07, 0x00, 0x6D });
+		protected override String ModelID => Encoding.Latin1.GetString(new Byte[] { 0x02, 0x00, 0x07, 0x55, 0x11, 0x00, 0x00, 0x00, 0x00, 0x07, 0x00, 0x6D });
 		protected override Byte[] QueryIDN => new [] { (Byte)0x06 }; // запрос на получение IDN контроллера подключения
 
 		protected override Int32 MemorySize => MEM_SIZE;

@@ -28,6 +28,6 @@ namespace GarteMex.Logic.Controllers
 		{
 		}		
 
-		private String modelID = Encoding.Default.GetString(new Byte[] { 0x06 });
+		private String modelID = Encoding.Latin1.GetString(new Byte[] { 0x06 });
 	}
 }

@@ -34,7 +34,7 @@ namespace GarteMex.Logic.Controllers
 				    var res = new[] { (Byte)0x06 }
 				        .Concat(CreateQuery(0x0, ADDR_ID, 1))
 				        .ToArray();
-				    modelID = Encoding.Default.GetString(res);
+				    modelID = Encoding.Latin1.GetString(res);
 				}
 				return modelID;
 			}
