@@ -1,0 +1,195 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using GarteMex.Logic.Controllers;
+using GarteMex.Logic.Controls;
+using GarteMex.Logic.Processors;
+using LedController;
+using Xt.Events;
+using Xunit;
+
+namespace GarteMex.Tests
+{
+	/// <summary>
+	/// The controllers against the board stand-in, as MainVM drives them: made by ControllerFactory,
+	/// connected, then one transfer at a time. Run only through stubs/serial-line.
+	/// </summary>
+	public class ControllerTests
+	{
+		private const byte DeviceId = 0x07;
+		private static readonly TimeSpan TransferTimeout = TimeSpan.FromMinutes(10);
+
+		/// <summary>
+		/// Each control type with the protocol its board speaks and the board's memory size.
+		/// </summary>
+		public static TheoryData<ControlType, Family, int> Families => new TheoryData<ControlType, Family, int>
+		{
+			{ ControlType.AritechPrinter, Family.AritechPrinter, AritechPrinterController.MemSize },
+			{ ControlType.GalaxyPrinter, Family.Galaxy, GalaxyController.MemSize },
+			{ ControlType.GalaxySia, Family.GalaxySia, GalaxySiaController.MEM_SIZE },
+			{ ControlType.GalaxySiaQuery, Family.GalaxySiaQuery, GalaxySiaQueryController.MEM_SIZE },
+			{ ControlType.Polon4xxx, Family.Polon4xxx, Polon4xxxController.MemSize },
+			{ ControlType.Polon4xxxTelsap, Family.Polon4xxx, Polon4xxxController.MemSize },
+			{ ControlType.Sintony, Family.Sintony, SintonyController.MEM_SIZE },
+			{ ControlType.SintonyPelco, Family.SintonyPelco, SintonyPelcoController.MEM_SIZE },
+			{ ControlType.SintonyGravis, Family.SintonyGravis, SintonyController.MEM_SIZE },
+			{ ControlType.Polon4xxxV8, Family.V8, ControllerV8.MemSize }
+		};
+
+		[Theory]
+		[MemberData(nameof(Families))]
+		public void ControlIsWrittenReadBackLitAndTested(ControlType type, Family family, int memorySize)
+		{
+			using (var board = new Board(family, memorySize, DeviceId))
+			{
+				var control = new ControlFactory().CreateControl(type);
+				control.DeviceId = DeviceId;
+				var record = control.Records.First();
+				var function = record.GetType().GetProperty("Function");
+				function.SetValue(record, Enum.ToObject(function.PropertyType, 1));
+				var processor = new ProcessorFactory().CreateProcessor(type);
+				var image = processor.ProcessControl(control, CancellationToken.None);
+				var controller = Connect(type);
+				try
+				{
+					Assert.Null(Transfer(controller, c => c.WriteDataAsync(image)).Error);
+					var read = Transfer(controller, c => c.ReadDataAsync());
+					Assert.Null(read.Error);
+					Assert.Equal(control.Records, processor.ProcessData(read.Result).Records);
+
+					var ledNr = control.Records.Last().LedNr;
+					Assert.True(controller.LightUpLed((ushort)(ledNr - 1)));
+					Assert.Equal(ledNr - 1, board.LitLed);
+
+					var test = Transfer(controller, c => c.TestControllerAsync());
+					if (family == Family.V8)
+						Assert.IsType<NotSupportedException>(test.Error);
+					else
+						Assert.Null(test.Error);
+				}
+				finally
+				{
+					Release(controller);
+				}
+			}
+		}
+
+		[Fact]
+		public void NoBoardAnsweringLeavesTheControllerDisconnected()
+		{
+			using (var board = new Board(Family.Galaxy, GalaxyController.MemSize) { AnswersLeft = 0 })
+			{
+				var controller = new ControllerFactory().CreateController(ControlType.GalaxyPrinter);
+				try
+				{
+					var connect = WhenConnected(controller);
+					Assert.Null(connect.Error);
+					Assert.False(connect.Connected);
+					Assert.Equal(ControllerState.Disconnected, controller.State);
+				}
+				finally
+				{
+					Release(controller);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The board goes silent after some answers of a read; once it answers again, a write on the
+		/// same connection goes through.
+		/// </summary>
+		[Theory]
+		[InlineData(ControlType.GalaxyPrinter, Family.Galaxy, GalaxyController.MemSize, 10)]
+		[InlineData(ControlType.Polon4xxxV8, Family.V8, ControllerV8.MemSize, 3)]
+		public void BoardGoingSilentMidReadFailsTheReadOnly(ControlType type, Family family, int memorySize, int answers)
+		{
+			using (var board = new Board(family, memorySize, DeviceId))
+			{
+				var controller = Connect(type);
+				try
+				{
+					board.AnswersLeft = answers;
+					Assert.IsType<TransferException>(Transfer(controller, c => c.ReadDataAsync()).Error);
+
+					board.AnswersLeft = -1;
+					var data = Enumerable.Range(0, 64).Select(i => (byte)(i * 3)).ToArray();
+					Assert.Null(Transfer(controller, c => c.WriteDataAsync(data)).Error);
+					Assert.Equal(data, board.Memory.Take(data.Length));
+				}
+				finally
+				{
+					Release(controller);
+				}
+			}
+		}
+
+		[Fact]
+		public void BoardNotKeepingAWriteFailsTheTestAtThatAddress()
+		{
+			using (var board = new Board(Family.SintonyPelco, SintonyPelcoController.MEM_SIZE) { BrokenAddress = 42 })
+			{
+				var controller = Connect(ControlType.SintonyPelco);
+				try
+				{
+					var error = Assert.IsType<BrokenControllerException>(Transfer(controller, c => c.TestControllerAsync()).Error);
+					Assert.Equal(42u, error.MemoryAddress);
+					Assert.Equal((byte)42, error.ByteWritten);
+					Assert.Equal((byte)0xFF, error.ByteReceived);
+				}
+				finally
+				{
+					Release(controller);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Makes the controller as MainVM.VerifyController does and connects it.
+		/// </summary>
+		private static IController Connect(ControlType type)
+		{
+			var controller = new ControllerFactory().CreateController(type);
+			controller.DeviceId = DeviceId;
+			var connect = WhenConnected(controller);
+			Assert.Null(connect.Error);
+			Assert.True(connect.Connected);
+			return controller;
+		}
+
+		private static ConnectCompletedEventArgs WhenConnected(IController controller)
+		{
+			// Only inside the harness is /dev/ttyS0 the stand-in's line and not this machine's
+			// console.
+			Assert.False(string.IsNullOrEmpty(Environment.GetEnvironmentVariable(Board.PortVariable)),
+				$"{Board.PortVariable} is not set: run the tests through stubs/serial-line.");
+			SynchronizationContext.SetSynchronizationContext(null);
+			var done = new TaskCompletionSource<ConnectCompletedEventArgs>();
+			controller.ConnectCompleted += (s, e) => done.TrySetResult(e);
+			controller.ConnectAsync();
+			Assert.True(done.Task.Wait(TimeSpan.FromSeconds(30)), "Connect did not complete.");
+			return done.Task.Result;
+		}
+
+		/// <summary>
+		/// Starts a transfer as TransferVM does and waits for its TransferCompleted.
+		/// </summary>
+		private static TransferCompletedEventArgs Transfer(IController controller, Action<IController> method)
+		{
+			SynchronizationContext.SetSynchronizationContext(null);
+			var done = new TaskCompletionSource<TransferCompletedEventArgs>();
+			TransferCompletedEventHandler completed = (s, e) => done.TrySetResult(e);
+			controller.TransferCompleted += completed;
+			method(controller);
+			Assert.True(done.Task.Wait(TransferTimeout), "Transfer did not complete.");
+			controller.TransferCompleted -= completed;
+			return done.Task.Result;
+		}
+
+		private static void Release(IController controller)
+		{
+			controller.Disconnect();
+			controller.Dispose();
+		}
+	}
+}
