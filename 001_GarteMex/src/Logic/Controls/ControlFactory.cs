@@ -32,7 +32,7 @@ namespace GarteMex.Logic.Controls {
                     return new Polon4xxxTelsapControl();
                 case ControlType.Sintony:
                 case ControlType.SintonyGravis:
-                    return new SintonyControl();
+                    return new SintonyControl(controlType);
                 case ControlType.SintonyPelco:
                     return new SintonyPelcoControl();
                 default:
@@ -90,8 +90,7 @@ namespace GarteMex.Logic.Controls {
                     break;
                 case ControlType.Sintony:
                 case ControlType.SintonyGravis:
-                    // Both Sintony types produce a SintonyControl, so the copy loses SintonyGravis
-                    // unless SintonyControl reports it.
+                    // Both Sintony types produce a SintonyControl, which keeps the copied type.
                     newControl = new SintonyControl(control, records.Cast<SintonyRecord>());
                     break;
                 case ControlType.SintonyPelco:

@@ -10,10 +10,14 @@ namespace GarteMex.Logic.Controls
 	{
 		protected override ushort RecordCount => 128;
 
-		public override ControlType ControlType => ControlType.Sintony;
+		/// <summary>
+		/// Sintony or SintonyGravis, whichever type the control was made for.
+		/// </summary>
+		public override ControlType ControlType { get; } = ControlType.Sintony;
 
 		public SintonyControl() { }
+		internal SintonyControl(ControlType controlType) { ControlType = controlType; }
 		internal SintonyControl(IEnumerable<SintonyRecord> records) : base(records) { }
-		internal SintonyControl(IControl control, IEnumerable<SintonyRecord> records) : base(control, records) { }
+		internal SintonyControl(IControl control, IEnumerable<SintonyRecord> records) : base(control, records) { ControlType = control.ControlType; }
 	}
 }

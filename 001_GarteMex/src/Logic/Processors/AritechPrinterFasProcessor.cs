@@ -266,7 +266,7 @@ namespace GarteMex.Logic.Processors
                 // The upper five bits of the second byte hold central minus one; its low three
                 // bits are buzzer flags.
                 rec.Central = (byte)((data[i - 2] >> 3) + 1);
-                rec.SubNumber = GetByteRange(data[i], 4, 7);
+                rec.SubNumber = (ushort)(GetByteRange(data[i], 4, 6) + 1);
 
                 rec.Param0 = GetParam(
                     IsBitSet(data[i - 3], 7),
@@ -366,7 +366,6 @@ namespace GarteMex.Logic.Processors
             switch (record.Function)
             {
                 case AritechPrinterFasFunction.TechOutput:
-                case AritechPrinterFasFunction.TechInput:
                     techIn = true;
                     break;
                 default:
@@ -389,9 +388,9 @@ namespace GarteMex.Logic.Processors
             {
                 case AritechPrinterFasFunction.TechOutput:
                 case AritechPrinterFasFunction.TechInput:
-                    // The upper nibble holds SubNumber, matching bits 4 to 7 read back in
-                    // ParseRecordData; this nibble also holds the techIn bit 7.
-                    recs.Add(llb |= (byte)(record.SubNumber << 4));
+                    // Bits 4 to 6 hold SubNumber - 1, read back in ParseRecordData; bit 7 is the
+                    // tech output flag.
+                    recs.Add(llb |= (byte)((record.SubNumber - 1) << 4));
                     break;
                 default:
                     recs.Add(llb);

@@ -73,7 +73,7 @@ namespace GarteMex.Logic.Processors
                 // header, first byte of a line header.
                 var actCnt = (i < LineAddr ? data[i] : data[i - 3]) * RecSize;
                 var buffer = new byte[actCnt];
-                Buffer.BlockCopy(data, Math.Min(recordAddr, cap - 1), buffer, 0, Math.Min(buffer.Length, cap - recordAddr));
+                Buffer.BlockCopy(data, Math.Min(recordAddr, cap - 1), buffer, 0, Math.Min(buffer.Length, Math.Max(0, cap - recordAddr)));
 
                 recs.AddRange(ParseRecordData(buffer, itemF, sub));
                 recordAddr += buffer.Length;

@@ -67,7 +67,7 @@ namespace GarteMex.Logic.Processors
 				// Records are read from the start of the image in directory order, so pos advances
 				// by each slot's record bytes; the copy is clamped so a count that overruns the
 				// directory start copies only what is left, and the rest of the buffer stays zero.
-				Buffer.BlockCopy(data, Math.Min(pos, max - 1), sectData, 0, Math.Min(sectData.Length, max - pos));
+				Buffer.BlockCopy(data, Math.Min(pos, max - 1), sectData, 0, Math.Min(sectData.Length, Math.Max(0, max - pos)));
 				records.AddRange(ParseRecordData(sectData, function, number));
 
 				pos += sectData.Length;

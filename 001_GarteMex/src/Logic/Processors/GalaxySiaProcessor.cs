@@ -187,10 +187,10 @@ namespace GarteMex.Logic.Processors
 				switch (function)
 				{
 					case GalaxySiaFunction.Line:
-						// Line records keep their sub-number in the low bits of byte 2 and their
-						// buzzer flags in its high bits; other functions use its low bits for
+						// Line records keep their zero-based sub-number in the low bits of byte 2
+						// and their buzzer flags in its high bits; other functions use its low bits for
 						// buzzers.
-						rec.SubNumber = GetByteRange(data[i - 1], 0, 3);
+						rec.SubNumber = (ushort)(GetByteRange(data[i - 1], 0, 3) + 1);
 						bit0 = 7; bit2 = 6; bit5 = 5;
 						break;
 

@@ -190,7 +190,7 @@ namespace GarteMex.Logic.Processors
                 { new [] { Polon4xxxFunction.CtrlLine }, CtrlLineNr },
                 { new [] { Polon4xxxFunction.RelayOutput, }, RelayOutputNr },
                 { new Polon4xxxFunction[] { Polon4xxxFunction.None }, 0 },
-                { new [] { Polon4xxxFunction.AlarmInput, Polon4xxxFunction.TechInput, Polon4xxxFunction.TechOutput }, InputNr },
+                { new [] { Polon4xxxFunction.AlarmInput, Polon4xxxFunction.TechInput, Polon4xxxFunction.TechInputAlarm, Polon4xxxFunction.TechOutput }, InputNr },
             };
 
             foreach (var funcNr in funcs)
@@ -324,6 +324,7 @@ namespace GarteMex.Logic.Processors
             {
                 case Polon4xxxFunction.CtrlLine:
                 case Polon4xxxFunction.RelayOutput:
+                case Polon4xxxFunction.TechOutput:
                     centralCtrlUlt = true;
                     break;
                 default:

@@ -226,8 +226,8 @@ namespace GarteMex.Logic.Processors
                     Number = (ushort)number
                 };
 
-                // Bit 7 of this byte marks a tech input, so only bits 0..6 hold the zero-based
-                // LED.
+                // Bit 7 of this byte marks a tech alarm input, so only bits 0..6 hold the
+                // zero-based LED.
                 record.LedNr = (ushort)(GetByteRange(data[i - 1], 0, 6) + 1);
                 record.Central = (byte)((data[i - 2] >> 3) + 1);
                 // SubNumber is kept only in bits 4..6 of the last byte for tech functions, stored
@@ -292,10 +292,9 @@ namespace GarteMex.Logic.Processors
             // flags.
             data.Add((byte)(param | ((record.Central - 1) << 3)));
 
-            byte param2 = GetByte(record.Function == Polon4xxxFunction.TechInput ||
-                              record.Function == Polon4xxxFunction.TechInputAlarm);
-            // Sets bit 7 for tech inputs; the LED must fit 7 bits (1..128) or it spills into that
-            // flag.
+            byte param2 = GetByte(record.Function == Polon4xxxFunction.TechInputAlarm);
+            // Sets bit 7 for tech alarm inputs; the LED must fit 7 bits (1..128) or it spills into
+            // that flag.
             data.Add((byte)(param2 << 7 | record.LedNr - 1));
 
             byte type;

@@ -69,7 +69,7 @@ namespace GarteMex.Logic.Processors {
                 byte[] recData = new byte[recSize];
                 // Records are taken in slot order from pos; the copy is clamped to the end of
                 // data, leaving the rest of recData zeroed.
-                Array.Copy(data, Math.Min(pos, data.Length - 1), recData, 0, Math.Min(recData.Length, data.Length - pos));
+                Array.Copy(data, Math.Min(pos, data.Length - 1), recData, 0, Math.Max(0, Math.Min(recData.Length, data.Length - pos)));
                 records.AddRange(ParseRecordData(recData, function, number));
                 pos += recSize;
             }
@@ -180,8 +180,10 @@ namespace GarteMex.Logic.Processors {
                         // hold SubNumber instead of the third parameter.
                         if(!IsBitSet(data[i - 3], 5))
                             record.Param2 = GetParam(IsBitSet(data[i - 3], 3), IsBitSet(data[i - 3], 2), IsBitSet(data[i - 3], 1), IsBitSet(data[i - 3], 0), IsBitSet(data[i - 2], 5));
-                        else
+                        else {
+                            record.Function = SintonyFunction.SubPartition;
                             record.SubNumber = GetByteRange(data[i - 3], 0, 3);
+                        }
                         break;
                     case SintonyFunction.Input:
                     case SintonyFunction.System:
