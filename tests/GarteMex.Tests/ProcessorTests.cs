@@ -1,0 +1,56 @@
+using System;
+using System.Linq;
+using System.Threading;
+using GarteMex.Logic.Controls;
+using GarteMex.Logic.Processors;
+using Xunit;
+
+namespace GarteMex.Tests
+{
+    /// <summary>
+    /// Memory images both ways through ProcessorFactory, as MainVM's WriteControl and ReadControl
+    /// use the processor.
+    /// </summary>
+    public class ProcessorTests
+    {
+        /// <summary>
+        /// SintonyGravis is left out: it takes Sintony's processor.
+        /// </summary>
+        public static TheoryData<ControlType> ProcessedTypes
+            => new TheoryData<ControlType>(Enum.GetValues<ControlType>().Where(t => t != ControlType.SintonyGravis));
+
+        [Theory]
+        [MemberData(nameof(ProcessedTypes))]
+        public void WrittenImageReadsBackTheSameRecords(ControlType type)
+        {
+            var control = ControlTests.CreateEdited(type);
+            var processor = new ProcessorFactory().CreateProcessor(type);
+
+            var data = processor.ProcessControl(control, CancellationToken.None);
+
+            Assert.Equal(ControlTests.RecordsXml(control), ControlTests.RecordsXml(processor.ProcessData(data)));
+        }
+
+        [Theory]
+        [MemberData(nameof(ProcessedTypes))]
+        public void BlankBoardImageReads(ControlType type)
+        {
+            // An erased board reads as 0xFF throughout; 8 KiB spans each small type's slot table.
+            var blank = Enumerable.Repeat((byte)0xFF, 0x2000).ToArray();
+
+            Assert.NotNull(new ProcessorFactory().CreateProcessor(type).ProcessData(blank));
+        }
+
+        [Fact]
+        public void GalaxySiaQueryWritesThePinAfterTheInputKeys()
+        {
+            var processor = new ProcessorFactory().CreateProcessor(ControlType.GalaxySiaQuery);
+            processor.ControllerPin = new byte[] { 9, 8, 7, 1, 2, 3 };
+
+            var data = processor.ProcessControl(new ControlFactory().CreateControl(ControlType.GalaxySiaQuery), CancellationToken.None);
+
+            // The slot table runs from 0x1000 to 0x1CB0 and 9 input-key bytes follow it.
+            Assert.Equal(new byte[] { 9, 8, 7, 1, 2, 3 }, data.Skip(0x1CB9).Take(6));
+        }
+    }
+}
