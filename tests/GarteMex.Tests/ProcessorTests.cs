@@ -14,21 +14,22 @@ namespace GarteMex.Tests
     public class ProcessorTests
     {
         /// <summary>
-        /// SintonyGravis is left out: it takes Sintony's processor.
+        /// SintonyGravis is left out of the blank read: it reads with Sintony's processor.
         /// </summary>
         public static TheoryData<ControlType> ProcessedTypes
             => new TheoryData<ControlType>(Enum.GetValues<ControlType>().Where(t => t != ControlType.SintonyGravis));
 
         [Theory]
-        [MemberData(nameof(ProcessedTypes))]
-        public void WrittenImageReadsBackTheSameRecords(ControlType type)
+        [MemberData(nameof(ControlTests.AllTypes), MemberType = typeof(ControlTests))]
+        public void WrittenImageReadsBackTheTypeAndTheSameRecords(ControlType type)
         {
             var control = ControlTests.CreateEdited(type);
             var processor = new ProcessorFactory().CreateProcessor(type);
 
-            var data = processor.ProcessControl(control, CancellationToken.None);
+            var read = processor.ProcessData(processor.ProcessControl(control, CancellationToken.None));
 
-            Assert.Equal(ControlTests.RecordsXml(control), ControlTests.RecordsXml(processor.ProcessData(data)));
+            Assert.Equal(type, read.ControlType);
+            Assert.Equal(ControlTests.RecordsXml(control), ControlTests.RecordsXml(read));
         }
 
         [Theory]

@@ -17,7 +17,7 @@ namespace GarteMex.Logic.Controls
 
 		public SintonyControl() { }
 		internal SintonyControl(ControlType controlType) { ControlType = controlType; }
-		internal SintonyControl(IEnumerable<SintonyRecord> records) : base(records) { }
+		internal SintonyControl(IEnumerable<SintonyRecord> records, ControlType controlType = ControlType.Sintony) : base(records) { ControlType = controlType; }
 		internal SintonyControl(IControl control, IEnumerable<SintonyRecord> records) : base(control, records) { ControlType = control.ControlType; }
 	}
 }

@@ -40,6 +40,11 @@ namespace GarteMex.Logic.Processors
         #region Public Methods
 
         /// <summary>
+        /// Reads as GalaxySia does, into a control that reports GalaxySiaQuery.
+        /// </summary>
+        public override GalaxySiaControl ProcessData(byte[] data) => new GalaxySiaQueryControl(base.ProcessData(data).Records);
+
+        /// <summary>
         /// Processes a control into a data array.
         /// </summary>
         /// <param name="control">The control to process.</param>

@@ -25,7 +25,7 @@ namespace GarteMex.Logic.Processors
                 case ControlType.Sintony:
                 // Both Sintony variants share one converter.
                 case ControlType.SintonyGravis:
-                    return new SintonyProcessor();
+                    return new SintonyProcessor(controlType);
                 case ControlType.SintonyPelco:
                     return new SintonyPelcoProcessor();
                 case ControlType.Polon4xxx:

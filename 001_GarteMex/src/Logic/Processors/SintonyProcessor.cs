@@ -31,6 +31,15 @@ namespace GarteMex.Logic.Processors {
         public const ushort KeysNr = 8;
         public const ushort SystemNr = 1;
 
+        private readonly ControlType controlType;
+
+        /// <summary>
+        /// Sintony and SintonyGravis share this layout; controls read back report the given type.
+        /// </summary>
+        public SintonyProcessor(ControlType controlType = ControlType.Sintony) {
+            this.controlType = controlType;
+        }
+
         protected override int DataCapacity {
             get { return 7692;
             }
@@ -74,7 +83,7 @@ namespace GarteMex.Logic.Processors {
                 pos += recSize;
             }
 
-            return new SintonyControl(records);
+            return new SintonyControl(records, controlType);
         }
 
         public override byte[] ProcessControl(SintonyControl control, CancellationToken cancellationToken) {
