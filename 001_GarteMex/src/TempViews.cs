@@ -1,3 +1,2 @@
 // TEMP: placeholders so the rest builds until the views and ModbusController land; this file is then deleted.
-namespace GarteMex.Views { internal class TempUntilViewsLand { } }
 namespace GarteMex.Logic.Controllers { internal class ModbusController : GalaxyController { } }
