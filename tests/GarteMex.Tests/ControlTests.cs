@@ -17,34 +17,40 @@ namespace GarteMex.Tests
     /// </summary>
     public class ControlTests
     {
-        public static TheoryData<ControlType> AllTypes => new TheoryData<ControlType>(Enum.GetValues<ControlType>());
+        /// <summary>
+        /// Theory data carries type names: xunit cannot serialize a value of a GarteMex type here,
+        /// since reading that assembly's attributes needs WPF, and drops such rows unseen.
+        /// </summary>
+        public static TheoryData<string> AllTypes => new TheoryData<string>(Enum.GetNames<ControlType>());
 
         [Theory]
-        [InlineData(ControlType.AritechPrinter, typeof(AritechPrinterRecord), 128)]
-        [InlineData(ControlType.AritechPrinterFas, typeof(AritechPrinterFasRecord), 128)]
-        [InlineData(ControlType.GalaxyPrinter, typeof(GalaxyRecord), 128)]
-        [InlineData(ControlType.GalaxySia, typeof(GalaxySiaRecord), 128)]
-        [InlineData(ControlType.GalaxySiaQuery, typeof(GalaxySiaRecord), 128)]
-        [InlineData(ControlType.Modbus, typeof(ModbusRecord), 128)]
-        [InlineData(ControlType.Polon4xxx, typeof(Polon4xxxRecord), 128)]
-        [InlineData(ControlType.Polon4xxxTelsap, typeof(Polon4xxxTelsapRecord), 128)]
-        [InlineData(ControlType.Polon4xxxV8, typeof(Polon4xxxRecord), 128)]
-        [InlineData(ControlType.Sintony, typeof(SintonyRecord), 128)]
-        [InlineData(ControlType.SintonyPelco, typeof(SintonyPelcoRecord), 256)]
-        [InlineData(ControlType.SintonyGravis, typeof(SintonyRecord), 128)]
-        public void NewControlHasItsTypeAndOneRecordPerLed(ControlType type, Type recordType, int ledCount)
+        [InlineData(nameof(ControlType.AritechPrinter), nameof(AritechPrinterRecord), 128)]
+        [InlineData(nameof(ControlType.AritechPrinterFas), nameof(AritechPrinterFasRecord), 128)]
+        [InlineData(nameof(ControlType.GalaxyPrinter), nameof(GalaxyRecord), 128)]
+        [InlineData(nameof(ControlType.GalaxySia), nameof(GalaxySiaRecord), 128)]
+        [InlineData(nameof(ControlType.GalaxySiaQuery), nameof(GalaxySiaRecord), 128)]
+        [InlineData(nameof(ControlType.Modbus), nameof(ModbusRecord), 128)]
+        [InlineData(nameof(ControlType.Polon4xxx), nameof(Polon4xxxRecord), 128)]
+        [InlineData(nameof(ControlType.Polon4xxxTelsap), nameof(Polon4xxxTelsapRecord), 128)]
+        [InlineData(nameof(ControlType.Polon4xxxV8), nameof(Polon4xxxRecord), 128)]
+        [InlineData(nameof(ControlType.Sintony), nameof(SintonyRecord), 128)]
+        [InlineData(nameof(ControlType.SintonyPelco), nameof(SintonyPelcoRecord), 256)]
+        [InlineData(nameof(ControlType.SintonyGravis), nameof(SintonyRecord), 128)]
+        public void NewControlHasItsTypeAndOneRecordPerLed(string typeName, string recordTypeName, int ledCount)
         {
+            var type = Enum.Parse<ControlType>(typeName);
             var control = new ControlFactory().CreateControl(type);
 
             Assert.Equal(type, control.ControlType);
-            Assert.All(control.Records, r => Assert.IsType(recordType, r));
+            Assert.All(control.Records, r => Assert.Equal(recordTypeName, r.GetType().Name));
             Assert.Equal(Enumerable.Range(1, ledCount), control.Records.Select(r => (int)r.LedNr));
         }
 
         [Theory]
         [MemberData(nameof(AllTypes))]
-        public void SavedControlOpensWithItsTypeDeviceIdAndRecords(ControlType type)
+        public void SavedControlOpensWithItsTypeDeviceIdAndRecords(string typeName)
         {
+            var type = Enum.Parse<ControlType>(typeName);
             var factory = new ControlFactory();
             var control = CreateEdited(type);
             control.Records.First().Description = "Door 1";

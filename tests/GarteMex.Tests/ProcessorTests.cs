@@ -16,13 +16,14 @@ namespace GarteMex.Tests
         /// <summary>
         /// SintonyGravis is left out of the blank read: it reads with Sintony's processor.
         /// </summary>
-        public static TheoryData<ControlType> ProcessedTypes
-            => new TheoryData<ControlType>(Enum.GetValues<ControlType>().Where(t => t != ControlType.SintonyGravis));
+        public static TheoryData<string> ProcessedTypes
+            => new TheoryData<string>(Enum.GetNames<ControlType>().Where(t => t != nameof(ControlType.SintonyGravis)));
 
         [Theory]
         [MemberData(nameof(ControlTests.AllTypes), MemberType = typeof(ControlTests))]
-        public void WrittenImageReadsBackTheTypeAndTheSameRecords(ControlType type)
+        public void WrittenImageReadsBackTheTypeAndTheSameRecords(string typeName)
         {
+            var type = Enum.Parse<ControlType>(typeName);
             var control = ControlTests.CreateEdited(type);
             var processor = new ProcessorFactory().CreateProcessor(type);
 
@@ -34,8 +35,9 @@ namespace GarteMex.Tests
 
         [Theory]
         [MemberData(nameof(ProcessedTypes))]
-        public void BlankBoardImageReads(ControlType type)
+        public void BlankBoardImageReads(string typeName)
         {
+            var type = Enum.Parse<ControlType>(typeName);
             // An erased board reads as 0xFF throughout; 8 KiB spans each small type's slot table.
             var blank = Enumerable.Repeat((byte)0xFF, 0x2000).ToArray();
 
