@@ -188,8 +188,8 @@ namespace GarteMex.Logic.Processors
 				{
 					case GalaxySiaFunction.Line:
 						// Line records keep their zero-based sub-number in the low bits of byte 2
-						// and their buzzer flags in its high bits; other functions use its low bits for
-						// buzzers.
+						// and their buzzer flags in its high bits; other functions use its low bits
+						// for buzzers.
 						rec.SubNumber = (ushort)(GetByteRange(data[i - 1], 0, 3) + 1);
 						bit0 = 7; bit2 = 6; bit5 = 5;
 						break;
