@@ -88,7 +88,7 @@ namespace Xt.Protocols.Modbus.Transports
             {
                 // Reused ADU on a retry or repeat: writing the new id keeps the stale reply from
                 // being matched.
-                buffer.WriteUInt16(id);
+                buffer.WriteUInt16(id, 0);
             }
 
             return buffer;
