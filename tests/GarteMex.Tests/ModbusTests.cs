@@ -25,11 +25,19 @@ namespace GarteMex.Tests
 		private class FakeConnection : Connection
 		{
 			public readonly List<byte[]> Written = new List<byte[]>();
+			/// <summary>
+			/// Sends each frame straight back, as a slave answers Write Single Coil.
+			/// </summary>
+			public bool Echo;
 			public override bool IsOpen => true;
 			public override Task OpenAsync() => Task.CompletedTask;
 			public override void Close() { }
 			public override void Dispose() { }
-			public override void Write(in Buffer buffer) { lock (Written) Written.Add(buffer.ToArray()); }
+			public override void Write(in Buffer buffer)
+			{
+				lock (Written) Written.Add(buffer.ToArray());
+				if (Echo) Receive(buffer.ToArray());
+			}
 			public void Receive(params byte[] bytes) => OnDataReceived(new Buffer(bytes));
 		}
 
@@ -70,6 +78,26 @@ namespace GarteMex.Tests
 				Assert.True(SpinWait.SpinUntil(() => connection.Written.Count == 2, 5000));
 				Assert.Equal(new byte[] { 0, 2 }, connection.Written[1].Take(2));
 				Assert.Equal(connection.Written[0].Skip(2), connection.Written[1].Skip(2));
+			}
+		}
+
+		[Fact]
+		public void AnswerComingAtOnce_CompletesTheTransactionOnce()
+		{
+			var connection = new FakeConnection { Echo = true };
+			using (var master = CreateMaster(connection))
+			{
+				int completions = 0;
+				master.WriteSingleCoil(3, true, new TransactionOptions
+				{
+					Timeout = TimeSpan.FromMilliseconds(50),
+					OnComplete = (e, r) => Interlocked.Increment(ref completions)
+				});
+
+				// Long past the timeout: a timer still running would fail and resend it.
+				Thread.Sleep(300);
+				Assert.Equal(1, completions);
+				Assert.Single(connection.Written);
 			}
 		}
 

@@ -32,6 +32,7 @@ namespace GarteMex.Logic.Controllers
 			};
 
 			transferWrk.WorkerSupportsCancellation = true;
+			transferWrk.ProgressChanged += (s, e) => TransferProgressChanged?.Invoke(this, e);
 			// The image ModbusProcessor makes and reads is empty, so every transfer ends with it.
 			transferWrk.DoWork += (s, e) => e.Result = new byte[0];
 			transferWrk.RunWorkerCompleted += (s, e) =>

@@ -60,9 +60,10 @@ namespace Xt.Protocols.Modbus.Transports
                 _transactions.Add(id, transaction);
             }
             OnSendingRequest(transaction);
-            Connection.Write(adu);
-            // The timeout starts after Write, so it measures time spent waiting for the reply.
+            // The timeout starts before Write, so a reply that comes back at once finds it
+            // running and stops it.
             transaction.Start(CreateTimeoutHandler(id));
+            Connection.Write(adu);
 
             if (transaction.IsBroadcast)
             {
