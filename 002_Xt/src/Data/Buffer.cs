@@ -144,9 +144,8 @@ namespace Xt.Data
                 var bools = new bool[conv.Length];
                 conv.CopyTo(bools, 0);
 
-                // Each later byte is inserted in front of the earlier ones, so the bits of the
-                // last byte read come first in the result.
-                ret.InsertRange(0, bools);
+                // Each later byte's bits follow the earlier ones, as PushBits packs them.
+                ret.AddRange(bools);
             }
 
             return ret;
