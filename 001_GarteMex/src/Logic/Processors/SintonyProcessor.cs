@@ -31,6 +31,15 @@ namespace GarteMex.Logic.Processors {
         public const ushort KeysNr = 8;
         public const ushort SystemNr = 1;
 
+        private readonly ControlType controlType;
+
+        /// <summary>
+        /// Sintony and SintonyGravis share this layout; controls read back report the given type.
+        /// </summary>
+        public SintonyProcessor(ControlType controlType = ControlType.Sintony) {
+            this.controlType = controlType;
+        }
+
         protected override int DataCapacity {
             get { return 7692;
             }
@@ -69,12 +78,12 @@ namespace GarteMex.Logic.Processors {
                 byte[] recData = new byte[recSize];
                 // Records are taken in slot order from pos; the copy is clamped to the end of
                 // data, leaving the rest of recData zeroed.
-                Array.Copy(data, Math.Min(pos, data.Length - 1), recData, 0, Math.Min(recData.Length, data.Length - pos));
+                Array.Copy(data, Math.Min(pos, data.Length - 1), recData, 0, Math.Max(0, Math.Min(recData.Length, data.Length - pos)));
                 records.AddRange(ParseRecordData(recData, function, number));
                 pos += recSize;
             }
 
-            return new SintonyControl(records);
+            return new SintonyControl(records, controlType);
         }
 
         public override byte[] ProcessControl(SintonyControl control, CancellationToken cancellationToken) {
@@ -180,8 +189,10 @@ namespace GarteMex.Logic.Processors {
                         // hold SubNumber instead of the third parameter.
                         if(!IsBitSet(data[i - 3], 5))
                             record.Param2 = GetParam(IsBitSet(data[i - 3], 3), IsBitSet(data[i - 3], 2), IsBitSet(data[i - 3], 1), IsBitSet(data[i - 3], 0), IsBitSet(data[i - 2], 5));
-                        else
+                        else {
+                            record.Function = SintonyFunction.SubPartition;
                             record.SubNumber = GetByteRange(data[i - 3], 0, 3);
+                        }
                         break;
                     case SintonyFunction.Input:
                     case SintonyFunction.System:
