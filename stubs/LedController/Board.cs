@@ -191,7 +191,7 @@ namespace LedController
 			switch (family)
 			{
 				case Family.AritechPrinter:
-					if (Sum(f[3], f[5], f[6], f[7], f[8]) != Word(f, 9))
+					if (!AritechFrame(f[3], Word(f, 5), f[7]).SequenceEqual(f))
 						return null;
 					return Bytewise(f[3] - 0x90, Word(f, 5), f[7], v => AritechFrame(f[3], Word(f, 5), v));
 				case Family.Galaxy:
@@ -202,15 +202,16 @@ namespace LedController
 					return Bytewise(f[0] == 0x52 ? 1 : 0, Word(f, 1), f[3], v => new[] { v, Ack });
 				case Family.GalaxySia:
 				case Family.GalaxySiaQuery:
-					if (f[1] != 0x55 || f[2] != 0x05 || f.Aggregate((byte)0xFF, (x, b) => (byte)(x ^ b)) != 0xFF)
+					if (!SiaFrame(f[3], Word(f, 4), f[6]).SequenceEqual(f))
 						return null;
-					return Bytewise(SiaOperation(f[3]), Word(f, 4), f[6], v => family == Family.GalaxySia
+					return Bytewise(Operation(f[3]), Word(f, 4), f[6], v => family == Family.GalaxySia
 						? new[] { v, Ack }
 						: new[] { Ack }.Concat(SiaFrame(f[3], Word(f, 4), v)).Concat(new[] { Ack }).ToArray());
 				case Family.Polon4xxx:
-					if (f[1] != f[2] || f[6] != 0x01 || f[7] != 0x03 || Sum(f[1], f[3], f[4], f[5], f[6]) != Word(f, 8))
+					if (!PolonFrame(f[1], Word(f, 3), f[5], 0x01).SequenceEqual(f))
 						return null;
-					return Bytewise(SiaOperation(f[1]), Word(f, 3), f[5], v => new[] { Ack }.Concat(PolonFrame(f, v)).ToArray());
+					// The byte read goes in place of the frame's 0x01, where the controller takes it.
+					return Bytewise(Operation(f[1]), Word(f, 3), f[5], v => new[] { Ack }.Concat(PolonFrame(f[1], Word(f, 3), f[5], v)).ToArray());
 				case Family.V8:
 					return AnswerV8(f);
 				default:
@@ -241,9 +242,9 @@ namespace LedController
 		}
 
 		/// <summary>
-		/// Galaxy SIA and Polon codes: 0x5A writes, 0x4F reads, 0x4C lights.
+		/// Galaxy SIA, Polon and Sintony codes: 0x5A writes, 0x4F reads, 0x4C lights.
 		/// </summary>
-		private static int SiaOperation(byte code) => code == 0x5A ? 0 : code == 0x4F ? 1 : code == 0x4C ? 2 : -1;
+		private static int Operation(byte code) => code == 0x5A ? 0 : code == 0x4F ? 1 : code == 0x4C ? 2 : -1;
 
 		private byte[] AnswerSintony(byte[] f)
 		{
@@ -253,12 +254,11 @@ namespace LedController
 				modelSent = !modelSent && family == Family.Sintony;
 				return modelSent ? SintonyModel : null;
 			}
-			if (f[1] != 0x55 || f[2] != 0x05 || Sum(f[3], f[4], f[5], f[6], f[7]) != Word(f, 8))
+			if (!SintonyFrame(f[3], Word(f, 4), f[6]).SequenceEqual(f))
 				return null;
 			var address = Word(f, 4);
-			if (address == SintonyModelAddress && f[3] == 0x4F)
-				return new[] { Ack }.Concat(SintonyFrame(0x00, address, SintonyModelNumber)).ToArray();
-			return Bytewise(SiaOperation(f[3]), address, f[6], v => new[] { Ack }.Concat(SintonyFrame(0x00, address, v)).ToArray());
+			return Bytewise(Operation(f[3]), address, f[6], v => new[] { Ack }
+				.Concat(SintonyFrame(0x00, address, address == SintonyModelAddress ? SintonyModelNumber : v)).ToArray());
 		}
 
 		/// <summary>
@@ -326,18 +326,10 @@ namespace LedController
 			return q.ToArray();
 		}
 
-		/// <summary>
-		/// The Polon query frame with the byte read in place of its 0x01, so that it lands where the
-		/// controller takes it, and the checksum summed again.
-		/// </summary>
-		private static byte[] PolonFrame(byte[] query, byte value)
+		private static byte[] PolonFrame(byte code, int address, byte argument, byte count)
 		{
-			var f = (byte[])query.Clone();
-			f[6] = value;
-			var sum = Sum(f[1], f[3], f[4], f[5], f[6]);
-			f[8] = (byte)(sum >> 8);
-			f[9] = (byte)sum;
-			return f;
+			var sum = Sum(code, (byte)(address >> 8), (byte)address, argument, count);
+			return new byte[] { 0x55, code, code, (byte)(address >> 8), (byte)address, argument, count, 0x03, (byte)(sum >> 8), (byte)sum };
 		}
 
 		private static byte[] SintonyFrame(byte code, int address, byte argument)

@@ -39,15 +39,11 @@ namespace GarteMex.Tests
 
 		[Theory]
 		[MemberData(nameof(Families))]
-		public void ControlIsWrittenReadBackLitAndTested(ControlType type, Family family, int memorySize)
+		public void ControlIsWrittenReadBackAndLit(ControlType type, Family family, int memorySize)
 		{
 			using (var board = new Board(family, memorySize, DeviceId))
 			{
-				var control = new ControlFactory().CreateControl(type);
-				control.DeviceId = DeviceId;
-				var record = control.Records.First();
-				var function = record.GetType().GetProperty("Function");
-				function.SetValue(record, Enum.ToObject(function.PropertyType, 1));
+				var control = MakeControl(type);
 				var processor = new ProcessorFactory().CreateProcessor(type);
 				var image = processor.ProcessControl(control, CancellationToken.None);
 				var controller = Connect(type);
@@ -61,12 +57,64 @@ namespace GarteMex.Tests
 					var ledNr = control.Records.Last().LedNr;
 					Assert.True(controller.LightUpLed((ushort)(ledNr - 1)));
 					Assert.Equal(ledNr - 1, board.LitLed);
+				}
+				finally
+				{
+					Release(controller);
+				}
+			}
+		}
 
+		/// <summary>
+		/// The test writes a pattern over the whole memory and reads it back: it passes on a good
+		/// board, names the first address a board does not keep, and V8 boards can't be tested.
+		/// </summary>
+		[Theory]
+		[InlineData(ControlType.GalaxyPrinter, Family.Galaxy, GalaxyController.MemSize, -1, null)]
+		[InlineData(ControlType.SintonyPelco, Family.SintonyPelco, SintonyPelcoController.MEM_SIZE, 42, typeof(BrokenControllerException))]
+		[InlineData(ControlType.Polon4xxxV8, Family.V8, ControllerV8.MemSize, -1, typeof(NotSupportedException))]
+		public void TestControllerChecksTheMemory(ControlType type, Family family, int memorySize, int brokenAddress, Type error)
+		{
+			using (var board = new Board(family, memorySize, DeviceId) { BrokenAddress = brokenAddress })
+			{
+				var controller = Connect(type);
+				try
+				{
 					var test = Transfer(controller, c => c.TestControllerAsync());
-					if (family == Family.V8)
-						Assert.IsType<NotSupportedException>(test.Error);
-					else
-						Assert.Null(test.Error);
+					Assert.Equal(error, test.Error?.GetType());
+					if (test.Error is BrokenControllerException broken)
+					{
+						Assert.Equal((uint)brokenAddress, broken.MemoryAddress);
+						Assert.Equal((byte)(brokenAddress % 211), broken.ByteWritten);
+						Assert.Equal((byte)0xFF, broken.ByteReceived);
+					}
+				}
+				finally
+				{
+					Release(controller);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The V8 memory mask lets the alarm-reset mask through at 0x40000, where the processor puts
+		/// it.
+		/// </summary>
+		[Fact]
+		public void V8AlarmResetMaskIsWrittenAndReadBack()
+		{
+			using (var board = new Board(Family.V8, ControllerV8.MemSize, DeviceId))
+			{
+				const int maskAddress = 0x40000;
+				var image = new ProcessorFactory().CreateProcessor(ControlType.Polon4xxxV8)
+					.ProcessControl(MakeControl(ControlType.Polon4xxxV8), CancellationToken.None);
+				var controller = Connect(ControlType.Polon4xxxV8);
+				try
+				{
+					Assert.Null(Transfer(controller, c => c.WriteDataAsync(image)).Error);
+					var read = Transfer(controller, c => c.ReadDataAsync());
+					Assert.Null(read.Error);
+					Assert.Equal(image.Skip(maskAddress).Take(0x10), read.Result.Skip(maskAddress).Take(0x10));
 				}
 				finally
 				{
@@ -124,24 +172,17 @@ namespace GarteMex.Tests
 			}
 		}
 
-		[Fact]
-		public void BoardNotKeepingAWriteFailsTheTestAtThatAddress()
+		/// <summary>
+		/// A new control of the type, its first record given the type's first function.
+		/// </summary>
+		private static IControl MakeControl(ControlType type)
 		{
-			using (var board = new Board(Family.SintonyPelco, SintonyPelcoController.MEM_SIZE) { BrokenAddress = 42 })
-			{
-				var controller = Connect(ControlType.SintonyPelco);
-				try
-				{
-					var error = Assert.IsType<BrokenControllerException>(Transfer(controller, c => c.TestControllerAsync()).Error);
-					Assert.Equal(42u, error.MemoryAddress);
-					Assert.Equal((byte)42, error.ByteWritten);
-					Assert.Equal((byte)0xFF, error.ByteReceived);
-				}
-				finally
-				{
-					Release(controller);
-				}
-			}
+			var control = new ControlFactory().CreateControl(type);
+			control.DeviceId = DeviceId;
+			var record = control.Records.First();
+			var function = record.GetType().GetProperty("Function");
+			function.SetValue(record, Enum.ToObject(function.PropertyType, 1));
+			return control;
 		}
 
 		/// <summary>
