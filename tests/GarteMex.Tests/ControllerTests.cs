@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using GarteMex.Logic.Controllers;
 using GarteMex.Logic.Controls;
 using GarteMex.Logic.Processors;
+using GarteMex.Logic.Records;
 using LedController;
 using Xt.Events;
 using Xunit;
@@ -13,12 +14,22 @@ namespace GarteMex.Tests
 {
 	/// <summary>
 	/// The controllers against the board stand-in, as MainVM drives them: made by ControllerFactory,
-	/// connected, then one transfer at a time. Run only through stubs/serial-line.
+	/// connected, then one transfer at a time. Run only through stubs/serial-line, and alone, as
+	/// their replies are timed.
 	/// </summary>
+	[Collection(nameof(ControllerTests))]
 	public class ControllerTests
 	{
 		private const byte DeviceId = 0x07;
 		private static readonly TimeSpan TransferTimeout = TimeSpan.FromMinutes(10);
+
+		static ControllerTests()
+		{
+			// A test waits on its thread while the controller's worker and its port's events each
+			// take a pool thread; a starved pool would delay replies past the controllers' 1 s.
+			ThreadPool.GetMinThreads(out var workers, out var ports);
+			ThreadPool.SetMinThreads(Math.Max(workers, 8), ports);
+		}
 
 		/// <summary>
 		/// Each control type with the protocol its board speaks and the board's memory size.
@@ -43,7 +54,12 @@ namespace GarteMex.Tests
 		{
 			using (var board = new Board(family, memorySize, DeviceId))
 			{
-				var control = MakeControl(type);
+				var control = ControlTests.CreateEdited(type);
+				// A V8 board is written and read only within Polon4xxxV8Controller.MemoryMask, which
+				// holds the first 1024 inputs, 8 control lines and 16 relay outputs.
+				if (type == ControlType.Polon4xxxV8)
+					foreach (var record in control.Records.Cast<Polon4xxxRecord>())
+						record.Number = Math.Min(record.Number, (ushort)8);
 				var processor = new ProcessorFactory().CreateProcessor(type);
 				var image = processor.ProcessControl(control, CancellationToken.None);
 				var controller = Connect(type);
@@ -52,7 +68,7 @@ namespace GarteMex.Tests
 					Assert.Null(Transfer(controller, c => c.WriteDataAsync(image)).Error);
 					var read = Transfer(controller, c => c.ReadDataAsync());
 					Assert.Null(read.Error);
-					Assert.Equal(control.Records, processor.ProcessData(read.Result).Records);
+					Assert.Equal(ControlTests.RecordsXml(control), ControlTests.RecordsXml(processor.ProcessData(read.Result)));
 
 					var ledNr = control.Records.Last().LedNr;
 					Assert.True(controller.LightUpLed((ushort)(ledNr - 1)));
@@ -107,7 +123,7 @@ namespace GarteMex.Tests
 			{
 				const int maskAddress = 0x40000;
 				var image = new ProcessorFactory().CreateProcessor(ControlType.Polon4xxxV8)
-					.ProcessControl(MakeControl(ControlType.Polon4xxxV8), CancellationToken.None);
+					.ProcessControl(ControlTests.CreateEdited(ControlType.Polon4xxxV8), CancellationToken.None);
 				var controller = Connect(ControlType.Polon4xxxV8);
 				try
 				{
@@ -173,19 +189,6 @@ namespace GarteMex.Tests
 		}
 
 		/// <summary>
-		/// A new control of the type, its first record given the type's first function.
-		/// </summary>
-		private static IControl MakeControl(ControlType type)
-		{
-			var control = new ControlFactory().CreateControl(type);
-			control.DeviceId = DeviceId;
-			var record = control.Records.First();
-			var function = record.GetType().GetProperty("Function");
-			function.SetValue(record, Enum.ToObject(function.PropertyType, 1));
-			return control;
-		}
-
-		/// <summary>
 		/// Makes the controller as MainVM.VerifyController does and connects it.
 		/// </summary>
 		private static IController Connect(ControlType type)
@@ -232,5 +235,10 @@ namespace GarteMex.Tests
 			controller.Disconnect();
 			controller.Dispose();
 		}
+	}
+
+	[CollectionDefinition(nameof(ControllerTests), DisableParallelization = true)]
+	public class ControllerTestsCollection
+	{
 	}
 }
