@@ -9,13 +9,13 @@ using System.IO.Ports;
 using System.Linq;
 using System.Threading;
 
-namespace LedController
+namespace GarteMex.Stubs
 {
 	/// <summary>
 	/// The protocol the board speaks, one per controller class (Polon4xxxTelsap speaks Polon4xxx, and
 	/// V8 is ControllerV8's).
 	/// </summary>
-	public enum Family
+	public enum BoardProtocol
 	{
 		AritechPrinter,
 		Galaxy,
@@ -31,7 +31,7 @@ namespace LedController
 	/// <summary>
 	/// The board: its memory, the LED it lit last, and the answer to each frame.
 	/// </summary>
-	public sealed class Board : IDisposable
+	public sealed class LedBoard : IDisposable
 	{
 		/// <summary>
 		/// The environment variable that holds the path of the board end of the line.
@@ -49,7 +49,7 @@ namespace LedController
 		private const int SintonyModelAddress = 0xFFFF;
 		private const byte SintonyModelNumber = 0x01;
 
-		private readonly Family family;
+		private readonly BoardProtocol protocol;
 		private readonly byte deviceId;
 		private readonly SerialPort port;
 		private readonly Thread listener;
@@ -62,12 +62,12 @@ namespace LedController
 		/// Opens the board end of the line; the memory starts erased (0xFF). A V8 board answers only
 		/// frames for its device ID.
 		/// </summary>
-		public Board(Family family, int memorySize, byte deviceId = 0)
+		public LedBoard(BoardProtocol protocol, int memorySize, byte deviceId = 0)
 		{
 			var path = Environment.GetEnvironmentVariable(PortVariable);
 			if (string.IsNullOrEmpty(path))
 				throw new InvalidOperationException($"{PortVariable} is not set: run the tests through stubs/serial-line.");
-			this.family = family;
+			this.protocol = protocol;
 			this.deviceId = deviceId;
 			Memory = Enumerable.Repeat((byte)0xFF, memorySize).ToArray();
 			port = new SerialPort(path, 9600, Parity.None, 8, StopBits.One) { ReadTimeout = 100 };
@@ -161,18 +161,18 @@ namespace LedController
 		private int FrameLength()
 		{
 			var first = received[0];
-			switch (family)
+			switch (protocol)
 			{
-				case Family.AritechPrinter:
+				case BoardProtocol.AritechPrinter:
 					return first == 0x5E ? 11 : 0;
-				case Family.Galaxy:
+				case BoardProtocol.Galaxy:
 					return first == 0x23 ? 11 : first == 0x52 || first == 0x57 || first == 0x4C ? 4 : 0;
-				case Family.GalaxySia:
-				case Family.GalaxySiaQuery:
+				case BoardProtocol.GalaxySia:
+				case BoardProtocol.GalaxySiaQuery:
 					return first == 0xC6 ? 9 : 0;
-				case Family.Polon4xxx:
+				case BoardProtocol.Polon4xxx:
 					return first == 0x55 ? 10 : 0;
-				case Family.V8:
+				case BoardProtocol.V8:
 					// 0x55, device ID, code, length, sector, page, offset, [data,] two checksum digits;
 					// only a write carries its data.
 					if (first != 0x55)
@@ -188,31 +188,31 @@ namespace LedController
 		/// </summary>
 		private byte[] Answer(byte[] f)
 		{
-			switch (family)
+			switch (protocol)
 			{
-				case Family.AritechPrinter:
+				case BoardProtocol.AritechPrinter:
 					if (!AritechFrame(f[3], Word(f, 5), f[7]).SequenceEqual(f))
 						return null;
 					return Bytewise(f[3] - 0x90, Word(f, 5), f[7], v => AritechFrame(f[3], Word(f, 5), v));
-				case Family.Galaxy:
+				case BoardProtocol.Galaxy:
 					if (f[0] == 0x23)
 						return f.Take(10).All(b => b == 0x23) && f[10] == 0x0A ? new[] { Ack } : null;
 					if (f[0] == 0x4C)
 						return f[1] == 0x30 && f[2] == 0x30 ? Bytewise(2, f[3] - 1, 0, null) : null;
 					return Bytewise(f[0] == 0x52 ? 1 : 0, Word(f, 1), f[3], v => new[] { v, Ack });
-				case Family.GalaxySia:
-				case Family.GalaxySiaQuery:
+				case BoardProtocol.GalaxySia:
+				case BoardProtocol.GalaxySiaQuery:
 					if (!SiaFrame(f[3], Word(f, 4), f[6]).SequenceEqual(f))
 						return null;
-					return Bytewise(Operation(f[3]), Word(f, 4), f[6], v => family == Family.GalaxySia
+					return Bytewise(Operation(f[3]), Word(f, 4), f[6], v => protocol == BoardProtocol.GalaxySia
 						? new[] { v, Ack }
 						: new[] { Ack }.Concat(SiaFrame(f[3], Word(f, 4), v)).Concat(new[] { Ack }).ToArray());
-				case Family.Polon4xxx:
+				case BoardProtocol.Polon4xxx:
 					if (!PolonFrame(f[1], Word(f, 3), f[5], 0x01).SequenceEqual(f))
 						return null;
 					// The byte read goes in place of the frame's 0x01, where the controller takes it.
 					return Bytewise(Operation(f[1]), Word(f, 3), f[5], v => new[] { Ack }.Concat(PolonFrame(f[1], Word(f, 3), f[5], v)).ToArray());
-				case Family.V8:
+				case BoardProtocol.V8:
 					return AnswerV8(f);
 				default:
 					return AnswerSintony(f);
@@ -251,7 +251,7 @@ namespace LedController
 			if (f.Length == 1)
 			{
 				// The host's 0x06 asks a Sintony board for its model; the next one is the receipt.
-				modelSent = !modelSent && family == Family.Sintony;
+				modelSent = !modelSent && protocol == BoardProtocol.Sintony;
 				return modelSent ? SintonyModel : null;
 			}
 			if (!SintonyFrame(f[3], Word(f, 4), f[6]).SequenceEqual(f))
