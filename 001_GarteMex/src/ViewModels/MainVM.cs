@@ -207,12 +207,14 @@ namespace GarteMex.ViewModels
         private void New(object parameter)
         {
             var dlgResult = dlgSrvc.ShowDialog(this, new ChooseControllerVM());
-            // The controller type is chosen before the unsaved-changes check, so cancelling that
-            // check still leaves the new type in Settings.
-            if (dlgResult != true) return;
-
+            // The chooser stores the picked type in Settings at once, so a New that is cancelled
+            // (in the chooser or at the unsaved-changes check) puts back the loaded control's type.
             // verify control modified before deleting its data
-            if (!CheckModified()) return;
+            if (dlgResult != true || !CheckModified())
+            {
+                if (control != null) Settings.Default.ControlType = control.ControlType;
+                return;
+            }
 
             // The new control is created from the type stored in Settings by the chooser dialog.
             control = ctrlFactory.CreateControl(Settings.Default.ControlType);
