@@ -139,8 +139,9 @@ namespace GarteMex.ViewModels
 
                     // Error if LedNr *and* Function *and* input# already exists
                     if (!(item is ControlRecordVM rvm)) continue;
-                    // Chooses the record shape from the saved setting, not from the record itself,
-                    // so the casts below assume the setting matches the loaded data.
+                    // Chooses the record shape from the saved setting, not from the record itself;
+                    // MainVM keeps the setting on the loaded control's type (the chooser of New and
+                    // Read and Open set it, a cancelled New puts it back), so the casts below match.
                     switch (Settings.Default.ControlType)
                     {
                         case ControlType.AritechPrinter:
