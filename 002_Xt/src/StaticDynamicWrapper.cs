@@ -69,8 +69,9 @@ namespace Xt
         /// <returns></returns>
         public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
         {
-            // Find a static method and get its value.
-            var method = type.GetMethod(binder.Name, flags);
+            // Find the static method, among overloads the one that takes the arguments, and get its value.
+            var methods = type.GetMethods(flags).Where(m => m.Name == binder.Name).ToArray();
+            var method = methods.Length == 0 ? null : Type.DefaultBinder.BindToMethod(flags, methods, ref args, null, null, null, out _);
 
             if (method == null)
             {

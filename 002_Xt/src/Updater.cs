@@ -41,6 +41,11 @@ namespace Xt
             _client.DownloadFileCompleted += (s, e) =>
             {
                 if (e.Cancelled) return;
+                if (e.Error != null)
+                {
+                    Logger.Error("Download updates failed", e.Error);
+                    return;
+                }
                 InstallUpdates();
             };
         }
@@ -191,8 +196,9 @@ namespace Xt
                 // Closes this instance.
                 Application.Current.Dispatcher.Invoke(new Action(() => Application.Current.Shutdown()));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Logger.Error("Install updates failed", ex);
                 try
                 {
                     File.Delete(InstallerPath);

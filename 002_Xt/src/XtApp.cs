@@ -37,8 +37,8 @@ namespace Xt
         public static void UpdateLanguage()
         {
             // Updates the Xt.Base UI language.
-            var uiCulture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = uiCulture;
+            var uiCulture = Thread.CurrentThread.CurrentUICulture;
+            Thread.CurrentThread.CurrentUICulture = uiCulture;
             LocalizationManager.UICulture = uiCulture;
             ResourcesManager.Culture = uiCulture;
 

@@ -89,6 +89,25 @@ namespace GarteMex.Tests
         }
 
         /// <summary>
+        /// Records compare by type and every field, as the other record types do.
+        /// </summary>
+        [Fact]
+        public void GalaxyRecordsDifferingInAFieldOrTheTypeAreNotEqual()
+        {
+            var galaxy = new GalaxyRecord { LedNr = 1 };
+            var galaxyEdited = (GalaxyRecord)galaxy.Clone();
+            galaxyEdited.Param2.Buzzer = true;
+            var sia = new GalaxySiaRecord { LedNr = 1 };
+            var siaEdited = (GalaxySiaRecord)sia.Clone();
+            siaEdited.Function = GalaxySiaFunction.Output;
+
+            Assert.Equal(galaxy, galaxy.Clone());
+            Assert.NotEqual(galaxy, galaxyEdited);
+            Assert.NotEqual(sia, siaEdited);
+            Assert.NotEqual<ControlRecord>(galaxy, sia);
+        }
+
+        /// <summary>
         /// Every field of every record, so record types without a value Equals compare too.
         /// </summary>
         internal static string RecordsXml(IControl control)

@@ -114,7 +114,7 @@ namespace GarteMex.Tests
 
         /// <summary>
         /// The V8 memory mask lets the alarm-reset mask through at 0x40000, where the processor puts
-        /// it.
+        /// it, and a sector it leaves out whole (0x10000 to 0x1FFFF) keeps its data.
         /// </summary>
         [Fact]
         public void V8AlarmResetMaskIsWrittenAndReadBack()
@@ -122,6 +122,7 @@ namespace GarteMex.Tests
             using (var board = new LedBoard(BoardProtocol.V8, ControllerV8.MemSize, DeviceId))
             {
                 const int maskAddress = 0x40000;
+                board.Memory[0x10000] = 0x5A;
                 var image = new ProcessorFactory().CreateProcessor(ControlType.Polon4xxxV8)
                     .ProcessControl(ControlTests.CreateEdited(ControlType.Polon4xxxV8), CancellationToken.None);
                 var controller = Connect(ControlType.Polon4xxxV8);
@@ -131,6 +132,7 @@ namespace GarteMex.Tests
                     var read = Transfer(controller, c => c.ReadDataAsync());
                     Assert.Null(read.Error);
                     Assert.Equal(image.Skip(maskAddress).Take(0x10), read.Result.Skip(maskAddress).Take(0x10));
+                    Assert.Equal(0x5A, board.Memory[0x10000]);
                 }
                 finally
                 {
@@ -150,6 +152,34 @@ namespace GarteMex.Tests
                     var connect = WhenConnected(controller);
                     Assert.Null(connect.Error);
                     Assert.False(connect.Connected);
+                    Assert.Equal(ControllerState.Disconnected, controller.State);
+                }
+                finally
+                {
+                    Release(controller);
+                }
+            }
+        }
+
+        [Fact]
+        public void DisconnectDuringATransferLeavesTheControllerDisconnected()
+        {
+            using (var board = new LedBoard(BoardProtocol.Galaxy, GalaxyController.MemSize, DeviceId))
+            {
+                var controller = Connect(ControlType.GalaxyPrinter);
+                try
+                {
+                    board.AnswersLeft = 3;
+                    Transfer(controller, c =>
+                    {
+                        c.ReadDataAsync();
+                        // Disconnects while the read waits for an answer the board, now silent,
+                        // does not give.
+                        while (board.AnswersLeft > 0) Thread.Sleep(10);
+                        Thread.Sleep(300);
+                        c.Disconnect();
+                    });
+
                     Assert.Equal(ControllerState.Disconnected, controller.State);
                 }
                 finally

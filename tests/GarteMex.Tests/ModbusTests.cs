@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
 using Xt.Protocols.Modbus;
@@ -172,6 +174,77 @@ namespace GarteMex.Tests
 
 			Assert.Equal(bytes, buffer.ToArray());
 			Assert.Equal(0x1234, buffer.ReadUInt16(1, littleEndian));
+		}
+
+		[Fact]
+		public void Buffer_ShiftBytesGivesTheBytesItRemoves()
+		{
+			var buffer = new Buffer(new byte[] { 1, 2, 3, 4 });
+
+			Assert.Equal(new byte[] { 1, 2 }, buffer.ShiftBytes(2).ToArray());
+			Assert.Equal(new byte[] { 3, 4 }, buffer.ToArray());
+		}
+
+		/// <summary>
+		/// A TcpConnection opens again after an open that failed and after a close.
+		/// </summary>
+		[Fact]
+		public void TcpConnection_OpensAgainAfterAFailedOpenAndAfterAClose()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			var port = (ushort)((IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			using (var connection = new TcpConnection("localhost", port))
+			{
+				Assert.ThrowsAny<SocketException>(() => connection.OpenAsync().GetAwaiter().GetResult());
+
+				listener = new TcpListener(IPAddress.Loopback, port);
+				listener.Start();
+				try
+				{
+					connection.OpenAsync().Wait(5000);
+					Assert.True(connection.IsOpen);
+					connection.Close();
+					Assert.False(connection.IsOpen);
+					connection.OpenAsync().Wait(5000);
+					Assert.True(connection.IsOpen);
+				}
+				finally
+				{
+					listener.Stop();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Close called by a DataReceived handler, on the connection's read thread, returns and
+		/// closes.
+		/// </summary>
+		[Fact]
+		public void TcpConnection_ClosesFromItsDataReceivedHandler()
+		{
+			var listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			try
+			{
+				var connection = new TcpConnection("localhost", (ushort)((IPEndPoint)listener.LocalEndpoint).Port);
+				var closed = new ManualResetEventSlim();
+				connection.DataReceived += (s, e) => connection.Close();
+				connection.Closed += (s, e) => closed.Set();
+				connection.OpenAsync().Wait(5000);
+				using (var peer = listener.AcceptTcpClient())
+				{
+					peer.GetStream().Write(new byte[] { 1 }, 0, 1);
+
+					Assert.True(closed.Wait(5000), "Close did not return.");
+					Assert.False(connection.IsOpen);
+				}
+			}
+			finally
+			{
+				listener.Stop();
+			}
 		}
 
 		[Fact]

@@ -1,7 +1,11 @@
+using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using GarteMex.Logic.Controls;
 using GarteMex.Logic.Records;
+using Xt;
+using Xt.Collections;
 using Xt.Helpers;
 using Xunit;
 
@@ -21,6 +25,33 @@ namespace GarteMex.Tests
         public void ContainsSequenceFindsOnlyAWholeContiguousNonEmptyPattern(byte[] buffer, byte[] pattern, bool found)
         {
             Assert.Equal(found, new List<byte>(buffer).ContainsSequence(pattern));
+        }
+
+        /// <summary>
+        /// MainVM's selection goes through AddRange and Refresh; a bound view takes a Reset, not an
+        /// Add of several items or no event args.
+        /// </summary>
+        [Fact]
+        public void XtObservableCollectionTellsOfARangeAndOfARefreshWithAReset()
+        {
+            var collection = new XtObservableCollection<int>();
+            var actions = new List<NotifyCollectionChangedAction>();
+            collection.CollectionChanged += (s, e) => actions.Add(e.Action);
+
+            collection.AddRange(new[] { 1, 2 });
+            collection.Refresh();
+
+            Assert.Equal(new[] { 1, 2 }, collection);
+            Assert.Equal(new[] { NotifyCollectionChangedAction.Reset, NotifyCollectionChangedAction.Reset }, actions);
+        }
+
+        [Fact]
+        public void StaticDynamicWrapperCallsTheOverloadThatTakesTheArguments()
+        {
+            dynamic math = new StaticDynamicWrapper(typeof(Math));
+
+            Assert.Equal(2, (int)math.Max(1, 2));
+            Assert.Equal(2.5, (double)math.Max(1.0, 2.5));
         }
 
         [Theory]

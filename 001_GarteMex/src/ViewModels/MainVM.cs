@@ -567,6 +567,9 @@ namespace GarteMex.ViewModels
 
         private void ReadControl(object parameter)
         {
+            // The read replaces the loaded control, so its unsaved changes are checked first.
+            if (!CheckModified()) return;
+
             // if a control is currently loaded, then we must not
             // ask to recreate another control as this will result
             // in a loss of data
@@ -589,8 +592,7 @@ namespace GarteMex.ViewModels
             // A copy of the raw read bytes is written to the temp folder before it is parsed.
             SaveTempData(vm.Data);
             VerifyProcessor();
-            // The parsed control replaces the current one without a CheckModified prompt, so
-            // unsaved edits of a loaded control are lost.
+            // The parsed control replaces the current one, whose changes CheckModified has handled.
             control = processor.ProcessData(vm.Data);
             SetDashboardVM();
         }
@@ -826,7 +828,7 @@ namespace GarteMex.ViewModels
             if (dashboardVM != null && dashboardVM.Modified)
             {
                 // Yes saves before continuing; when SaveAs is cancelled from here the data is not
-                // saved, yet true is still returned and the caller carries on.
+                // saved, Modified stays set and the caller stops.
                 var answer = msgSrvc.ShowQuestion(Resources.ControlModified, true);
                 switch (answer)
                 {
@@ -835,6 +837,7 @@ namespace GarteMex.ViewModels
                         break;
                     case MessageBoxResult.Yes:
                         Save(null);
+                        result = !dashboardVM.Modified;
                         break;
                     case MessageBoxResult.No:
                         break;

@@ -18,6 +18,7 @@ namespace GarteMex.ViewModels
 
         private readonly Action<IController> method;
         private readonly string caption;
+        private bool cancelling;
         #endregion
 
         #region Binding properties
@@ -67,6 +68,7 @@ namespace GarteMex.ViewModels
         protected override void OnCancelling(CancelEventArgs e)
         {
             base.OnCancelling(e);
+            cancelling = true;
             // The controller state decides which pending operation to cancel: the search or the
             // transfer.
             if (controller.State == ControllerState.Disconnected) controller.CancelConnectAsync();
@@ -99,8 +101,9 @@ namespace GarteMex.ViewModels
 
         private void controller_ConnectCompleted(object sender, ConnectCompletedEventArgs e)
         {
-            // Cancelled is checked before Error, so a cancelled connect shows no message.
-            if (e.Cancelled)
+            // Cancelled is checked before Error, so a cancelled connect shows no message; a connect
+            // that completed after the user cancelled ends the same way, without the transfer.
+            if (e.Cancelled || cancelling)
             {
                 ReleaseClose(false);
             }

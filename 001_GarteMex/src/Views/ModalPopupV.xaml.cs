@@ -16,6 +16,7 @@ namespace GarteMex.Views
         private const double TOP_OFFSET = 20.0;
 
         private bool closeCompleted = false;
+        private bool closeStarted = false;
         private bool? dlgResult;
 
         public ModalPopupV()
@@ -42,9 +43,15 @@ namespace GarteMex.Views
         private void XtWindow_Closing(object sender, CancelEventArgs e)
         {
             // The first close is vetoed so the OnClosing storyboard can play; the Completed
-            // handler sets the flag and closes again, and that close passes.
-            if (!closeCompleted)
+            // handler sets the flag and closes again, and that close passes. A close requested
+            // while the storyboard plays is vetoed and keeps the first result.
+            if (!closeCompleted && closeStarted)
             {
+                e.Cancel = true;
+            }
+            else if (!closeCompleted)
+            {
+                closeStarted = true;
                 Storyboard storyboard = FindResource("OnClosing") as Storyboard;
                 storyboard.Completed += (s, a) =>
                 {

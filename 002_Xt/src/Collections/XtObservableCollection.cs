@@ -43,20 +43,14 @@ namespace Xt.Collections
                 throw new ArgumentNullException("collection");
             }
 
-            // Index of the first new item, taken before anything is added.
-            int index = Count;
-
             foreach (var item in collection)
             {
-                // Adding through Items raises no per-item events, so one Add event covers the
-                // whole range.
+                // Adding through Items raises no per-item events, so one Reset event covers the
+                // whole range: collection views take no Add event of several items.
                 Items.Add(item);
             }
 
-            // The collection is enumerated a second time for the event, so it must yield the same
-            // items again.
-            var list = new List<T>(collection);
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, list, index));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public void SilentAdd(T item)
@@ -72,7 +66,7 @@ namespace Xt.Collections
 
         public void Refresh()
         {
-            OnCollectionChanged(null);
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         #endregion

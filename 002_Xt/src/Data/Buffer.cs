@@ -304,7 +304,8 @@ namespace Xt.Data
         /// <returns></returns>
         public IEnumerable<byte> ShiftBytes(int count)
         {
-            var ret = ReadBytes(0, count);
+            // Copied before the removal, as ReadBytes is deferred.
+            var ret = ReadBytes(0, count).ToArray();
             // RemoveRange throws when count exceeds Length.
             _list.RemoveRange(0, count);
 

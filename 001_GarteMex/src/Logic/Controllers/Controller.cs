@@ -97,9 +97,10 @@ namespace GarteMex.Logic.Controllers
 			transferWrk.RunWorkerCompleted += (s, e) =>
 			{
 				// Back to Connected and to the ACK condition even after an error or cancel, so a new
-				// transfer can start.
+				// transfer can start; a Disconnect during the transfer leaves it disconnected.
 				bufferCond = null;
-				State = ControllerState.Connected;
+				if (State == ControllerState.Transfering)
+					State = ControllerState.Connected;
 				byte[] result = !e.Cancelled && e.Error == null ? e.Result as byte[] : null;
 				var tcae = new TransferCompletedEventArgs(result, e.Error, e.Cancelled);
 				TransferCompleted?.Invoke(this, tcae);
@@ -211,6 +212,7 @@ namespace GarteMex.Logic.Controllers
 
 		public void Dispose()
 		{
+			Disconnect();
 			dataReceivedEvnt.Dispose();
 		}
 
@@ -223,7 +225,7 @@ namespace GarteMex.Logic.Controllers
 		/// </summary>
 		protected virtual bool WriteQuery(byte[] query)
 		{
-			buffer.Clear();
+			lock (buffer) buffer.Clear();
 			dataReceivedEvnt.Reset();
 			com.Write(query, 0, query.Length);
 			return dataReceivedEvnt.WaitOne(1000);
@@ -249,7 +251,7 @@ namespace GarteMex.Logic.Controllers
 			}
 			do
 			{
-				buffer.Clear();
+				lock (buffer) buffer.Clear();
 				dataReceivedEvnt.Reset();
 				com.Write(query, 0, query.Length);
 				if (waitAnswer = dataReceivedEvnt.WaitOne(1000))
@@ -423,9 +425,7 @@ namespace GarteMex.Logic.Controllers
                         if (!t.Join(2000) || !com.IsOpen)
                         {
                             t.Abort();
-                            // The port name already includes the COM prefix, so the message
-                            // repeats it.
-                            Logger.Warning($"Problem with opening COM{comName}");
+                            Logger.Warning($"Problem with opening {comName}");
                             continue;
                         }
                         byte[] query = QueryIDN;
@@ -440,7 +440,7 @@ namespace GarteMex.Logic.Controllers
                     }
                     catch (Exception ex)
                     {
-                        Logger.Warning($"Problem with establishing connection at COM{comName}", ex);
+                        Logger.Warning($"Problem with establishing connection at {comName}", ex);
 						if (com != null && com.IsOpen) com.Close();
 					}
 				}
@@ -458,12 +458,16 @@ namespace GarteMex.Logic.Controllers
         /// </summary>
         private void com_DataReceived(object sender, SerialDataReceivedEventArgs e)
 		{
-			while (com.BytesToRead > 0)
-				buffer.Add((byte)com.ReadByte());
-			// When no specific condition is set, a single ACK byte completes the reply.
-			var cond = bufferCond ?? AckCondition;
-			if (cond(buffer))
-				dataReceivedEvnt.Set();
+			// The worker clears the buffer under the same lock before each query.
+			lock (buffer)
+			{
+				while (com.BytesToRead > 0)
+					buffer.Add((byte)com.ReadByte());
+				// When no specific condition is set, a single ACK byte completes the reply.
+				var cond = bufferCond ?? AckCondition;
+				if (cond(buffer))
+					dataReceivedEvnt.Set();
+			}
 		}
 
 		/// <summary>

@@ -185,6 +185,7 @@ namespace GarteMex.Logic.Controllers
 			var writeExceptionSeria = new Queue<UInt32>(noWriteMask);
             var beginWriteExceptionSeria = (UInt32)(writeExceptionSeria.Count > 0 ? writeExceptionSeria.Dequeue() : 0);
             var endWriteExceptionSeria = (UInt32)(writeExceptionSeria.Count > 0 ? beginWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue);
+            var erasedSector = -1;
             // записываем пачками по 64 байта
             for (var counter = 0; counter < memContent.Length; counter += WritePacketSize)
 			{
@@ -194,20 +195,9 @@ namespace GarteMex.Logic.Controllers
 					e.Cancel = true;
 					break;
 				}
-                // стираем сектор перед записью
-                if (counter % sectorSize == 0)
-				{
-                    // Each sector boundary is unlocked and erased even when its packets are masked
-                    // out, so masked sectors end up erased.
-                    if (WriteQuery(unlockQuery) == false) ThrowTransferException(unlockQuery);
-                    var sector = (ushort)(counter / sectorSize);
-					var eraseSector = CreateEraseSectorQuery(sector);
-					if (WriteQuery(eraseSector) == false) ThrowTransferException(eraseSector);
-				}
                 // пропуск адресов вне диапазона записи
                 if (counter < beginWriteExceptionSeria)
                 {
-                    // The mask here skips writing only; erasing above has already run.
                     continue;
                 }
                 // выбрался из диапазона
@@ -223,6 +213,16 @@ namespace GarteMex.Logic.Controllers
                         continue;
                     }
                 }
+                // стираем сектор перед записью
+                if (counter / sectorSize != erasedSector)
+				{
+                    // A sector is unlocked and erased before its first packet that is written, so
+                    // a sector the mask leaves out whole keeps its data.
+                    if (WriteQuery(unlockQuery) == false) ThrowTransferException(unlockQuery);
+                    var sector = (ushort)(erasedSector = counter / sectorSize);
+					var eraseSector = CreateEraseSectorQuery(sector);
+					if (WriteQuery(eraseSector) == false) ThrowTransferException(eraseSector);
+				}
                 // генерируем запрос на запись очередных элементов из массива-пакета
                 if (WriteQuery(unlockQuery) == false) ThrowTransferException(unlockQuery);
                 // The last packet can be shorter than WritePacketSize when the image length is not

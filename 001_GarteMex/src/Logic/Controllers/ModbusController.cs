@@ -37,7 +37,9 @@ namespace GarteMex.Logic.Controllers
 			transferWrk.DoWork += (s, e) => e.Result = new byte[0];
 			transferWrk.RunWorkerCompleted += (s, e) =>
 			{
-				State = ControllerState.Connected;
+				// A Disconnect during the transfer leaves the controller disconnected.
+				if (State == ControllerState.Transfering)
+					State = ControllerState.Connected;
 				byte[] result = !e.Cancelled && e.Error == null ? e.Result as byte[] : null;
 				var tcae = new TransferCompletedEventArgs(result, e.Error, e.Cancelled);
 				TransferCompleted?.Invoke(this, tcae);
@@ -132,8 +134,8 @@ namespace GarteMex.Logic.Controllers
 		#endregion
 
 		/// <summary>
-		/// A new connection each time, since a TcpConnection can't be opened again once closed or
-		/// failed. An error opening it ends the connect with that error.
+		/// A new connection each time, since Disconnect disposes the master with its transport. An
+		/// error opening it ends the connect with that error.
 		/// </summary>
 		private void connectWrk_DoWork(object sender, DoWorkEventArgs e)
 		{

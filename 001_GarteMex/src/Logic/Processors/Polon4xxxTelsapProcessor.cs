@@ -71,7 +71,7 @@ namespace GarteMex.Logic.Processors
             memMapEnumerator.MoveNext();
             // Starts at the last byte of the first 4-byte index entry so data[i - 3] is its count
             // byte.
-            for (int i = (memMapEnumerator.Current + 3); i < data.Length; i += 4)
+            for (int i = (memMapEnumerator.Current + 3); i < dataLength; i += 4)
             {
                 if (memMapEnumerator != null && i >= memMapEnumerator.Current)
                 {

@@ -1,8 +1,7 @@
 namespace GarteMex.Logic.Records
 {
     /// <summary>
-    /// Galaxy record; it does not override Equals, so comparison uses only the base LED number and
-    /// description.
+    /// Galaxy record; its number and sub number start at 1, and the params are always non-null.
     /// </summary>
     public class GalaxyRecord
         : ControlRecord
@@ -21,6 +20,30 @@ namespace GarteMex.Logic.Records
             Param0 = new ControlRecordParam();
             Param1 = new ControlRecordParam();
             Param2 = new ControlRecordParam();
+        }
+
+        /// <summary>
+        /// Equality needs the same type, the same base fields, the same function and numbers, and
+        /// all three params equal.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var controlRecord = obj as GalaxyRecord;
+            if(controlRecord == null)
+                return false;
+
+            return base.Equals(obj)
+                && Function == controlRecord.Function
+                && Number == controlRecord.Number
+                && SubNumber == controlRecord.SubNumber
+                && Param0.Equals(controlRecord.Param0)
+                && Param1.Equals(controlRecord.Param1)
+                && Param2.Equals(controlRecord.Param2);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
         }
 
         /// <summary>

@@ -25,6 +25,31 @@ namespace GarteMex.Logic.Records
         }
 
         /// <summary>
+        /// Equality needs the same type, the same base fields, the same function and numbers, and
+        /// all four params equal.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var controlRecord = obj as GalaxySiaRecord;
+            if(controlRecord == null)
+                return false;
+
+            return base.Equals(obj)
+                && Function == controlRecord.Function
+                && Number == controlRecord.Number
+                && SubNumber == controlRecord.SubNumber
+                && Param0.Equals(controlRecord.Param0)
+                && Param1.Equals(controlRecord.Param1)
+                && Param2.Equals(controlRecord.Param2)
+                && Param3.Equals(controlRecord.Param3);
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        /// <summary>
         /// All four params are copied, including Param3, so no param object is shared with the
         /// clone.
         /// </summary>

@@ -1,7 +1,7 @@
 namespace GarteMex.Logic.Records
 {
     /// <summary>
-    /// This record has no params and relies on the base Equals and Clone.
+    /// This record has no params and relies on the base Clone.
     /// </summary>
     public class SintonyPelcoRecord
         : ControlRecord
@@ -12,6 +12,25 @@ namespace GarteMex.Logic.Records
         public SintonyPelcoRecord()
         {
             Number = 1;
+        }
+
+        /// <summary>
+        /// Equality needs the same type, the same base fields, and the same number and function.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            var controlRecord = obj as SintonyPelcoRecord;
+            if(controlRecord == null)
+                return false;
+
+            return base.Equals(obj)
+                && Number == controlRecord.Number
+                && Function == controlRecord.Function;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
         }
     }
 }

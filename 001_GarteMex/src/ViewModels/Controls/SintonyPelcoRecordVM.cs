@@ -56,12 +56,12 @@ namespace GarteMex.ViewModels.Controls
 
         public SintonyPelcoRecordVM(SintonyPelcoRecord record) : base(record) { }
         /// <summary>
-        /// Stops at InputCount; past the last input the row stays where it is, and no property
-        /// notification is raised here.
+        /// Only an Input row has a number to step; it stops at InputCount. No property notification
+        /// is raised here, as Duplicate steps the copy before it is in the grid.
         /// </summary>
         public override void Increment()
         {
-            if (record.Number < SintonyPelcoProcessor.InputCount) record.Number++;
+            if (Function == SintonyPelcoFunction.Input && record.Number < SintonyPelcoProcessor.InputCount) record.Number++;
         }
         public override ControlRecordVM Clone() => new SintonyPelcoRecordVM((SintonyPelcoRecord)record.Clone());
         public override void Reset()

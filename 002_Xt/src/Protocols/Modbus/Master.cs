@@ -308,13 +308,19 @@ namespace Xt.Protocols.Modbus
         /// </summary>
         private void AddRepeatableTransaction(Transaction transaction)
         {
-            _repeatableTransactions.Add(transaction);
+            lock (_transactionLock)
+            {
+                _repeatableTransactions.Add(transaction);
+            }
 
             // Start watching transaction cancellation
             transaction.Canceled += (s, e) => {
-                if (_repeatableTransactions.Contains(transaction))
+                lock (_transactionLock)
                 {
-                    _repeatableTransactions.Remove(transaction);
+                    if (_repeatableTransactions.Contains(transaction))
+                    {
+                        _repeatableTransactions.Remove(transaction);
+                    }
                 }
             };
         }
@@ -325,7 +331,11 @@ namespace Xt.Protocols.Modbus
             {
                 foreach (Transaction transaction in _repeatableTransactions)
                 {
-                    _transactionQueue.Add(transaction);
+                    // One executed before the first open is queued already.
+                    if (!_transactionQueue.Contains(transaction))
+                    {
+                        _transactionQueue.Add(transaction);
+                    }
                 }
             }
         }
@@ -447,7 +457,10 @@ namespace Xt.Protocols.Modbus
                 if (!transaction.IsCanceled)
                 {
                     // Skipped when the transaction was canceled while it waited for its interval.
-                    _transactionQueue.Add(transaction);
+                    lock (_transactionLock)
+                    {
+                        _transactionQueue.Add(transaction);
+                    }
                     ExecuteQueuedTransactions();
                 }
             });

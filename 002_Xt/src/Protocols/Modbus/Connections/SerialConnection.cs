@@ -116,13 +116,16 @@ namespace Xt.Protocols.Modbus.Connections
 			}
 			try
 			{
-				_serialPort.Read(readBuffer, 0, readBuffer.Length);
+				byteCount = _serialPort.Read(readBuffer, 0, readBuffer.Length);
 			}
-			catch
+			catch (Exception exception)
 			{
+				// A failed read delivers no data.
+				OnErrorOccurred(exception);
+				return;
 			}
 
-			var buffer = new Buffer(readBuffer);
+			var buffer = new Buffer(readBuffer.Take(byteCount));
 			OnDataReceived(buffer);
 		}
 		

@@ -65,16 +65,32 @@ namespace Xt.Protocols.Modbus.Connections
 
 			_connecting = true;
 
+			// A closed client can't connect again, so it is replaced by a new one.
+			if (_client.Client == null)
+			{
+				_client = new TcpClient();
+			}
 			_readThread = new Thread(Read);
 
-			await _client.ConnectAsync(_host, _port);
+			try
+			{
+				await _client.ConnectAsync(_host, _port);
+			}
+			catch
+			{
+				// The client of a failed connect is closed, so the next open makes a new one.
+				_client.Close();
+				_connecting = false;
+				throw;
+			}
 			_continue = true;
+			// Set before the read thread starts, which clears it when the peer closes.
+			_connecting = false;
+			_connected = true;
 			// The read thread starts only after the connect completes, so GetStream in Read gets a
 			// connected client.
 			_readThread.Start();
 
-			_connecting = false;
-			_connected = true;
 			OnOpened();
 		}
 
@@ -89,9 +105,13 @@ namespace Xt.Protocols.Modbus.Connections
 			}
 
 			// Closing the client makes the blocking Read return or throw, which ends the read
-			// loop. Join waits for that thread, which clears _connected and raises Closed.
+			// loop. Join waits for that thread, which clears _connected and raises Closed, unless
+			// Close is called on that thread, from a DataReceived handler.
 			_client.Close();
-			_readThread.Join();
+			if (Thread.CurrentThread != _readThread)
+			{
+				_readThread.Join();
+			}
 		}
 
 		/// <summary>
@@ -101,6 +121,8 @@ namespace Xt.Protocols.Modbus.Connections
 		public override void Dispose()
 		{
 			Close();
+			// Releases the client also when it never connected.
+			_client.Dispose();
 		}
 
 		/// <summary>

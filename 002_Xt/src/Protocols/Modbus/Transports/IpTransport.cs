@@ -37,6 +37,10 @@ namespace Xt.Protocols.Modbus.Transports
         {
             base.Dispose();
 
+            if (Connection != null)
+            {
+                Connection.DataReceived -= OnConnectionDataReceived;
+            }
             if (Connection != null && Connection.IsOpen)
             {
                 Connection.Close();
