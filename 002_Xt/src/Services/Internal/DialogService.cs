@@ -21,7 +21,7 @@ namespace Xt.Services.Internal
 
         IOpenFileDialog IDialogService.CreateOpenFileDialog()
         {
-            return new ExtOpenFileDialog();
+            return new XtOpenFileDialog();
         }
 
         ISaveFileDialog IDialogService.CreateSaveFileDialog()
@@ -31,7 +31,7 @@ namespace Xt.Services.Internal
 
         IPrintDialog IDialogService.CreatePrintDialog()
         {
-            return new ExtPrintDialog();
+            return new XtPrintDialog();
         }
 
         private Window CreateView(object ownerViewModel, object viewModel)

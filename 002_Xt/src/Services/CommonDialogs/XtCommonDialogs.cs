@@ -5,12 +5,12 @@ namespace Xt.Services.CommonDialogs
     /// <summary>
     /// Displays a standard <see cref="OpenFileDialog"/>, that prompts users to select a file to open, and allows programmatic access to the file system to bring in streams of any type.
     /// </summary>
-    internal class ExtOpenFileDialog : XtFileDialog<OpenFileDialog>, IOpenFileDialog
+    internal class XtOpenFileDialog : XtFileDialog<OpenFileDialog>, IOpenFileDialog
     {
         /// <summary>
-        /// Initializes a new instance of the <see cref="ExtOpenFileDialog"/> class.
+        /// Initializes a new instance of the <see cref="XtOpenFileDialog"/> class.
         /// </summary>
-        public ExtOpenFileDialog() : base(new OpenFileDialog()) { }
+        public XtOpenFileDialog() : base(new OpenFileDialog()) { }
 
         /// <summary>
         /// Gets or sets a value indicating whether the dialog box allows multiple files to be selected.
@@ -61,7 +61,7 @@ namespace Xt.Services.CommonDialogs
     /// <summary>
     /// Displays a standard <see cref="PrintDialog"/>, which allows users to select a printer and choose the portions of the document to print.
     /// </summary>
-    internal class ExtPrintDialog : IPrintDialog
+    internal class XtPrintDialog : IPrintDialog
     {
         private System.Windows.Controls.PrintDialog printDialog = new System.Windows.Controls.PrintDialog();
 
