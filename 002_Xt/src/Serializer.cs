@@ -31,9 +31,9 @@ namespace Xt
         public T DeserializeFromXml<T>(string filename)
         {
             var serializer = new XmlSerializer(typeof(T));
-            using (var sw = new StreamReader(filename))
+            using (var sr = new StreamReader(filename))
             {
-                return (T)serializer.Deserialize(sw);
+                return (T)serializer.Deserialize(sr);
             }
         }
     }
