@@ -3,7 +3,7 @@ using System;
 namespace Xt.Protocols.Modbus
 {
     /// <summary>
-    /// Provides data for the <see cref="EthernetMaster.Connected"/> and <see cref="EthernetSlave.Connected"/> events.
+    /// Provides data for the <see cref="Master.Connected"/> event.
     /// </summary>
     public class ConnectedEventArgs : EventArgs
     {

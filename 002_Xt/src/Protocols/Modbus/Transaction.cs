@@ -24,10 +24,10 @@ namespace Xt.Protocols.Modbus
     /// </summary>
     public class Transaction : IDisposable
     {
+        private bool _canceled = false;
         /// <summary>
         /// Counts consecutive failures; a normal response resets it to 0.
         /// </summary>
-        private bool _canceled = false;
         private uint _failures = 0;
         private Buffer _adu = null;
         private System.Timers.Timer _timeoutTimer = null;

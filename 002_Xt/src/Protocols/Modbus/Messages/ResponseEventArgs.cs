@@ -4,7 +4,7 @@ using System;
 namespace Xt.Protocols.Modbus.Messages
 {
 	/// <summary>
-	/// Provides event data for the <see cref="ITransport.ResponseReceived"/> event.
+	/// Provides event data for the <see cref="Transaction.ResponseReceived"/> event.
 	/// </summary>
 	public class ResponseEventArgs : EventArgs
 	{
