@@ -102,10 +102,10 @@ namespace GarteMex.Logic.Processors
             {
                 // Masked bits are added in place and then shifted down. For example, bits 4 to 7
                 // of 0xA3 give 0x0A.
-                val += b & (1 << (int)i);
+                val += b & (1 << i);
             }
 
-            val >>= (int)bitFrom;
+            val >>= bitFrom;
 
             return (byte)val;
         }
