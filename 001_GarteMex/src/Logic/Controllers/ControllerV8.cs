@@ -92,10 +92,10 @@ namespace GarteMex.Logic.Controllers
 			// range starts, each following pair is the distance from the previous range end and
 			// the length of the next range.
 			var readExceptionSeria = new Queue<UInt32>(noReadMask);
-			var beginReadExceptionSeria = (UInt32)(readExceptionSeria.Count > 0 ? readExceptionSeria.Dequeue() : 0);
+			var beginReadExceptionSeria = readExceptionSeria.Count > 0 ? readExceptionSeria.Dequeue() : 0;
 			// With no mask at all, the readable range starts at 0 and never ends, so everything is
 			// read.
-			var endReadExceptionSeria = (UInt32)(readExceptionSeria.Count > 0 ? beginReadExceptionSeria + readExceptionSeria.Dequeue() : UInt32.MaxValue);
+			var endReadExceptionSeria = readExceptionSeria.Count > 0 ? beginReadExceptionSeria + readExceptionSeria.Dequeue() : UInt32.MaxValue;
 			var dataBegin = DataBeginAddress; // с какого адреса должны находиться данные
 			byte[] resultMem;
 			// читаем блок памяти пакетами
@@ -118,10 +118,10 @@ namespace GarteMex.Logic.Controllers
 				else if (counter >= endReadExceptionSeria)// выбрался из диапазона
 				{
 					// получаем очередной диапазон
-					beginReadExceptionSeria = (UInt32)(readExceptionSeria.Count > 0 ? endReadExceptionSeria + readExceptionSeria.Dequeue() : UInt32.MaxValue);
+					beginReadExceptionSeria = readExceptionSeria.Count > 0 ? endReadExceptionSeria + readExceptionSeria.Dequeue() : UInt32.MaxValue;
 					// Once the queue runs out, both bounds become UInt32.MaxValue, so every later
 					// packet is zero-filled.
-					endReadExceptionSeria = (UInt32)(readExceptionSeria.Count > 0 ? beginReadExceptionSeria + readExceptionSeria.Dequeue() : UInt32.MaxValue);
+					endReadExceptionSeria = readExceptionSeria.Count > 0 ? beginReadExceptionSeria + readExceptionSeria.Dequeue() : UInt32.MaxValue;
 					// теперь проверяем новый диапазон
 					if (counter < beginReadExceptionSeria || counter >= endReadExceptionSeria)
 					{
@@ -183,8 +183,8 @@ namespace GarteMex.Logic.Controllers
             var unlockQuery = CreateUnlockMemoryQuery();
             var noWriteMask = MemoryMask ?? new UInt32[] { };
 			var writeExceptionSeria = new Queue<UInt32>(noWriteMask);
-            var beginWriteExceptionSeria = (UInt32)(writeExceptionSeria.Count > 0 ? writeExceptionSeria.Dequeue() : 0);
-            var endWriteExceptionSeria = (UInt32)(writeExceptionSeria.Count > 0 ? beginWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue);
+            var beginWriteExceptionSeria = writeExceptionSeria.Count > 0 ? writeExceptionSeria.Dequeue() : 0;
+            var endWriteExceptionSeria = writeExceptionSeria.Count > 0 ? beginWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue;
             var erasedSector = -1;
             // записываем пачками по 64 байта
             for (var counter = 0; counter < memContent.Length; counter += WritePacketSize)
@@ -204,8 +204,8 @@ namespace GarteMex.Logic.Controllers
                 if (counter >= endWriteExceptionSeria)
                 {
                     // получаем очередной диапазон
-                    beginWriteExceptionSeria = (UInt32)(writeExceptionSeria.Count > 0 ? endWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue);
-                    endWriteExceptionSeria = (UInt32)(writeExceptionSeria.Count > 0 ? beginWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue);
+                    beginWriteExceptionSeria = writeExceptionSeria.Count > 0 ? endWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue;
+                    endWriteExceptionSeria = writeExceptionSeria.Count > 0 ? beginWriteExceptionSeria + writeExceptionSeria.Dequeue() : UInt32.MaxValue;
                     // теперь проверяем новый диапазон
                     if (counter < beginWriteExceptionSeria || counter >= endWriteExceptionSeria)
                     {
