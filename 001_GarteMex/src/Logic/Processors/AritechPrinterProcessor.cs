@@ -136,11 +136,11 @@ namespace GarteMex.Logic.Processors
                                 lst.Add(addressLow);
                                 //0000 0000
                                 lst.Add(0);
-                                lst.Add((byte)recCnt);
+                                lst.Add(recCnt);
                                 break;
                             case AritechPrinterFunction.Line:
                                 //First line rec
-                                lst.Add((byte)recCnt);
+                                lst.Add(recCnt);
                                 lst.Add((byte)0);
                                 lst.Add(addressMid);
                                 lst.Add(addressLow);
