@@ -48,8 +48,7 @@ namespace GarteMex.Logic.Controllers
 		protected virtual bool WriteQuery(IEnumerable<byte> query)
 		{
 			var q = query.ToArray();
-			var res = base.WriteQuery(q);
-			return res;
+			return base.WriteQuery(q);
 		}
 
 		protected void ThrowTransferException(IEnumerable<byte> query)

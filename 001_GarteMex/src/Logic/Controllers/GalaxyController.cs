@@ -42,8 +42,7 @@ namespace GarteMex.Logic.Controllers
 		protected override Byte[] CreateLightUpQuery(UInt16 ledNumber)
 		{
 			// LED numbers are sent shifted by one, so LED 0 goes out as 1.
-			var res = new Byte[] { 0x4C, 0x30, 0x30, (Byte)(ledNumber + 1) };
-			return res;
+			return new Byte[] { 0x4C, 0x30, 0x30, (Byte)(ledNumber + 1) };
 		}
 
 		private Byte[] CreateQuery(Byte code, Int32 address, Byte argument)

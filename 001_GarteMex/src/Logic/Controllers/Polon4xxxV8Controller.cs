@@ -105,8 +105,7 @@ namespace GarteMex.Logic.Controllers
 			var checkChar0 = Convert.ToByte(scks.ElementAtOrDefault(0)); // !!! ORDER IS KEY !!!
 			var checkChar1 = Convert.ToByte(scks.ElementAtOrDefault(1));
 			msg.AddRange(new Byte[] { checkChar0, checkChar1 });
-			var res = msg.ToArray();
-			return res;
+			return msg.ToArray();
 		}		
     }
 }

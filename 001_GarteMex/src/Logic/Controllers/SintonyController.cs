@@ -77,7 +77,7 @@ namespace GarteMex.Logic.Controllers
 			Int32 checkSumm = code + addrHi + addrLo + argument + 0x01;
 			Byte checkSummHi, checkSummLo;
             GetHiLoByte(checkSumm, out checkSummHi, out checkSummLo);
-			Byte[] arr = {
+			return new Byte[] {
 				0x02,
 				0x55,
 				0x05,
@@ -89,7 +89,6 @@ namespace GarteMex.Logic.Controllers
 				checkSummHi,
 				checkSummLo
 			};
-			return arr;
 		}
 	}
 }
