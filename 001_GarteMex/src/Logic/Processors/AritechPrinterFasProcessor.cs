@@ -139,9 +139,7 @@ namespace GarteMex.Logic.Processors
                 recordAddr += buffer.Length;
             }
 
-            var control = new AritechPrinterFasControl(recs);
-
-            return control;
+            return new AritechPrinterFasControl(recs);
         }
 
         public override byte[] ProcessControl(AritechPrinterFasControl control, CancellationToken cancellationToken)
@@ -243,9 +241,8 @@ namespace GarteMex.Logic.Processors
             // address 0.
             buff.InsertRange(0, ledValBuff);
 
-            var arr = buff.ToArray();
 
-            return arr;
+            return buff.ToArray();
         }
 
         protected virtual IEnumerable<AritechPrinterFasRecord> ParseRecordData(byte[] data, AritechPrinterFasFunction function, int number)

@@ -60,9 +60,8 @@ namespace GarteMex.Logic.Processors
         {
             // This always uses the default record size, even when a subclass overrides RecSize.
             var byteCount = recCount * DefRecSize;
-            var nextOffset = offset + byteCount;
 
-            return nextOffset;
+            return offset + byteCount;
         }
 
         /// <summary>

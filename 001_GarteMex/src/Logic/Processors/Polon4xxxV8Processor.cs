@@ -97,8 +97,7 @@ namespace GarteMex.Logic.Processors
                 }
             }
 
-            var control = new Polon4xxxV8Control(records);
-            return control;
+            return new Polon4xxxV8Control(records);
         }
 
         public override byte[] ProcessControl(Polon4xxxV8Control control, CancellationToken cancellationToken)
@@ -209,9 +208,8 @@ namespace GarteMex.Logic.Processors
             // records so they start at InputDataAddr.
             memMap.AddRange(record);
             dataElements.InsertRange(0, memMap);
-            var data = dataElements.ToArray();
 
-            return data;
+            return dataElements.ToArray();
         }
 
         protected virtual IEnumerable<Polon4xxxRecord> ParseRecordData(byte[] data, Polon4xxxFunction function, int number)
