@@ -31,8 +31,7 @@ namespace GarteMex.Logic.Records
 
         public override ControlRecord Clone()
         {
-            var clone = (ModbusRecord)MemberwiseClone();
-            return clone;
+            return (ModbusRecord)MemberwiseClone();
         }
     }
 }
