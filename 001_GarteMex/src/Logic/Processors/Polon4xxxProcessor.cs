@@ -160,7 +160,7 @@ namespace GarteMex.Logic.Processors
             List<byte> data = new List<byte>();
 
             // Get deactive alarm input states.
-            byte[] backup = new byte[16];
+            byte[] backup = new byte[AlarmRstSize];
             for (int i = 0; i < backup.Length; i++)
                 backup[i] = 0xFF;
 
