@@ -27,7 +27,7 @@ namespace GarteMex.Logic.Processors
         /// Zones and lines are stored one after the other from 0x1400 up to DataCapacity at 0x1840.
         /// </summary>
         private const ushort ZoneAddr = 0x1400;
-        private const ushort LineAddr = (0x1400 + 0x40);
+        private const ushort LineAddr = (ZoneAddr + 0x40);
         public const ushort LedNr = 128;
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace GarteMex.Logic.Processors
 
             // Records are padded with zeros up to 0x1400 so the headers land at ZoneAddr. If the
             // records are longer, the headers are shifted.
-            ledValBuff.AddRange(new byte[Math.Max(0x1400 - ledValBuff.Count, 0)]);
+            ledValBuff.AddRange(new byte[Math.Max(ZoneAddr - ledValBuff.Count, 0)]);
             ledValBuff.AddRange(buff);
 
             return ledValBuff.ToArray();
