@@ -125,12 +125,12 @@ namespace GarteMex.Logic.Processors
                 lastLine = 0;
 
             // Meta data.
-            metaData.AddRange(new byte[9]);
+            metaData.AddRange(new byte[INPUT_KEYS_SIZE]);
             // The controller pin is used when set, otherwise the default central code.
             metaData.AddRange(ControllerPin ?? _defCentralCode);
 
             // Assemble.
-            data.AddRange(new byte[Math.Max(4096 - data.Count, 0)]);
+            data.AddRange(new byte[Math.Max(GROUP_ADDR - data.Count, 0)]);
             data.AddRange(metaData);
             data.Add(0x00);
 
@@ -169,7 +169,7 @@ namespace GarteMex.Logic.Processors
 
                     // Each (function, state) pair adds 128 flags, one per LED, so every row packs
                     // into exactly 16 bytes.
-                    for (int nr = 1; nr <= 128; nr++)
+                    for (int nr = 1; nr <= LED_NR; nr++)
                     {
                         if (cancellationToken.IsCancellationRequested)
                             break;
