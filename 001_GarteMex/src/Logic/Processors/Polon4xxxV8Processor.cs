@@ -20,9 +20,9 @@ namespace GarteMex.Logic.Processors
         /// start and the size given.
         /// </summary>
         private static int CtrlLineAddr = GetAddress(InputAddr, 0x8000);
-        private static int RelayOutputAddr = GetAddress(CtrlLineAddr, 0x4000);
-        private static int AlarmRstMaskAddr = GetAddress(RelayOutputAddr, 0x4000);
-        private static int InputDataAddr = GetAddress(AlarmRstMaskAddr, 0x4000);
+        private static int RelayOutputAddr = GetAddress(CtrlLineAddr, CtrlLineNr);
+        private static int AlarmRstMaskAddr = GetAddress(RelayOutputAddr, RelayOutputNr);
+        private static int InputDataAddr = GetAddress(AlarmRstMaskAddr, AlarmRstMaskNr);
 
         private static IDictionary<int, Polon4xxxFunction> _memMap = new SortedDictionary<int, Polon4xxxFunction>
         {
