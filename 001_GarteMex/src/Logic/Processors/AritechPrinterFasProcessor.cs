@@ -45,7 +45,7 @@ namespace GarteMex.Logic.Processors
         /// <summary>
         /// The address of the mobo inputs.
         /// </summary>
-        private static int MoboInputAddr = GetAddress(0, InputNr << 1);
+        private static int MoboInputAddr = GetAddress(InputAddr, InputNr << 1);
 
         /// <summary>
         /// The address of the mobo outputs.
