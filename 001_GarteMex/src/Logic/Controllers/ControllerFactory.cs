@@ -1,4 +1,5 @@
 using GarteMex.Logic.Controls;
+using GarteMex.Logic.Resources;
 using System;
 
 
@@ -39,7 +40,7 @@ namespace GarteMex.Logic.Controllers
 					return new SintonyGravisController();
 				// Any control type not listed here can't be connected.
 				default:
-					throw new ArgumentException("Unknown control type.");
+					throw new ArgumentException(Strings.UnknownControlType);
 			}
 		}
 	}

@@ -1,4 +1,5 @@
 using GarteMex.Logic.Records;
+using GarteMex.Logic.Resources;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +37,7 @@ namespace GarteMex.Logic.Controls {
                 case ControlType.SintonyPelco:
                     return new SintonyPelcoControl();
                 default:
-                    throw new ArgumentException("Unknown control type.");
+                    throw new ArgumentException(Strings.UnknownControlType);
             }
         }
 
@@ -97,7 +98,7 @@ namespace GarteMex.Logic.Controls {
                     newControl = new SintonyPelcoControl(control, records.Cast<SintonyPelcoRecord>());
                     break;
                 default:
-                    throw new ArgumentException("Unknown control type.");
+                    throw new ArgumentException(Strings.UnknownControlType);
             }
 
             return newControl;

@@ -1,6 +1,7 @@
 namespace GarteMex.Logic.Processors
 {
     using Controls;
+    using Resources;
     using System;
 
     /// <summary>
@@ -39,7 +40,7 @@ namespace GarteMex.Logic.Processors
                 default:
                     // A type without a case here fails at once rather than getting a wrong
                     // converter.
-                    throw new ArgumentException("Unknown control type.");
+                    throw new ArgumentException(Strings.UnknownControlType);
             }
         }
     }
