@@ -183,7 +183,7 @@ namespace GarteMex.Logic.Processors
 
 				rec.LedNr = (ushort)(data[i] + 1);
 
-				byte bit0, bit2, bit5;
+				byte buzzer0Bit, buzzer1Bit, buzzer2Bit;
 				switch (function)
 				{
 					case GalaxySiaFunction.Line:
@@ -191,11 +191,11 @@ namespace GarteMex.Logic.Processors
 						// and their buzzer flags in its high bits; other functions use its low bits
 						// for buzzers.
 						rec.SubNumber = (ushort)(GetByteRange(data[i - 1], 0, 3) + 1);
-						bit0 = 7; bit2 = 6; bit5 = 5;
+						buzzer0Bit = 7; buzzer1Bit = 6; buzzer2Bit = 5;
 						break;
 
 					default:
-						bit0 = 0; bit2 = 1; bit5 = 2;
+						buzzer0Bit = 0; buzzer1Bit = 1; buzzer2Bit = 2;
 						break;
 				}
 
@@ -204,19 +204,19 @@ namespace GarteMex.Logic.Processors
 					IsBitSet(data[i - 3], 6),
 					IsBitSet(data[i - 3], 5),
 					IsBitSet(data[i - 3], 4),
-					IsBitSet(data[i - 1], bit0));
+					IsBitSet(data[i - 1], buzzer0Bit));
 				rec.Param1 = GetParam(
 					IsBitSet(data[i - 3], 3),
 					IsBitSet(data[i - 3], 2),
 					IsBitSet(data[i - 3], 1),
 					IsBitSet(data[i - 3], 0),
-					IsBitSet(data[i - 1], bit2));
+					IsBitSet(data[i - 1], buzzer1Bit));
 				rec.Param2 = GetParam(
 					IsBitSet(data[i - 2], 7),
 					IsBitSet(data[i - 2], 6),
 					IsBitSet(data[i - 2], 5),
 					IsBitSet(data[i - 2], 4),
-					IsBitSet(data[i - 1], bit5));
+					IsBitSet(data[i - 1], buzzer2Bit));
 				// Param3 has no buzzer bit in this layout.
 				rec.Param3 = GetParam(
 					IsBitSet(data[i - 2], 3),
@@ -250,20 +250,20 @@ namespace GarteMex.Logic.Processors
 				arg4.Neg, arg4.FiveHz, arg4.OneHz, arg4.Stat,
 				arg3.Neg, arg3.FiveHz, arg3.OneHz, arg3.Stat));
 
-			byte accost;
+			byte buzzerByte;
 			switch (record.Function)
 			{
 				case GalaxySiaFunction.Line:
 					// Buzzer flags go into the high nibble above the zero-based sub-number,
 					// matching the bits 7, 6 and 5 the parser reads.
-					accost = (byte)((record.SubNumber - 1) | GetByte(false, record.Param2.Buzzer, record.Param1.Buzzer, record.Param0.Buzzer) << 4);
+					buzzerByte = (byte)((record.SubNumber - 1) | GetByte(false, record.Param2.Buzzer, record.Param1.Buzzer, record.Param0.Buzzer) << 4);
 					break;
 
 				default:
-					accost = GetByte(record.Param0.Buzzer, record.Param1.Buzzer, record.Param2.Buzzer);
+					buzzerByte = GetByte(record.Param0.Buzzer, record.Param1.Buzzer, record.Param2.Buzzer);
 					break;
 			}
-			data.Add(accost);
+			data.Add(buzzerByte);
 			data.Add((byte)(record.LedNr - 1));
 
 			return data.ToArray();
