@@ -358,15 +358,15 @@ namespace GarteMex.Logic.Processors
             // motherboard bit.
             recs.Add(ledNr |= (byte)(record.LedNr - 1));
 
-            bool techIn;
+            bool techOut;
 
             switch (record.Function)
             {
                 case AritechPrinterFasFunction.TechOutput:
-                    techIn = true;
+                    techOut = true;
                     break;
                 default:
-                    techIn = false;
+                    techOut = false;
                     break;
             }
 
@@ -378,7 +378,7 @@ namespace GarteMex.Logic.Processors
                     false,
                     false,
                     false,
-                    techIn
+                    techOut
                 });
 
             switch (record.Function)
