@@ -90,7 +90,7 @@ namespace GarteMex.Logic.Processors
 
             var recs = new List<AritechPrinterFasRecord>();
             var memMapEnm = _memMap.Keys.GetEnumerator();
-            var num = 0;
+            var memMapAddr = 0;
             int recordAddr = InputDataAddr, cap = Math.Min(data.Length, DataCapacity);
             AritechPrinterFasFunction itemF = AritechPrinterFasFunction.None;
 
@@ -103,7 +103,7 @@ namespace GarteMex.Logic.Processors
                 // is set to null so the check stops.
                 if (!(memMapEnm is null) && i >= memMapEnm.Current)
                 {
-                    itemF = _memMap[num = memMapEnm.Current];
+                    itemF = _memMap[memMapAddr = memMapEnm.Current];
                     if (!memMapEnm.MoveNext())
                     {
                         memMapEnm = null;
@@ -125,7 +125,7 @@ namespace GarteMex.Logic.Processors
                 if (itemF == AritechPrinterFasFunction.None)
                     continue;
 
-                var sub = GetNumber(i, num);
+                var number = GetNumber(i, memMapAddr);
                 // The first header byte is the record count. For example, a count of 3 with 4-byte
                 // records copies 12 bytes.
                 var actCnt = data[i - 3] * RecSize;
@@ -135,7 +135,7 @@ namespace GarteMex.Logic.Processors
                 // that remain and the rest of the buffer stays zero.
                 Buffer.BlockCopy(data, Math.Min(recordAddr, cap - 1), buffer, 0, Math.Min(buffer.Length, Math.Max(0, cap - recordAddr)));
 
-                recs.AddRange(ParseRecordData(buffer, itemF, sub));
+                recs.AddRange(ParseRecordData(buffer, itemF, number));
                 recordAddr += buffer.Length;
             }
 

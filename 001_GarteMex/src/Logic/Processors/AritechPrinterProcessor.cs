@@ -54,7 +54,7 @@ namespace GarteMex.Logic.Processors
 
             var recs = new List<AritechPrinterRecord>();
             var memMapEnm = memMap.Keys.GetEnumerator();
-            var num = 0;
+            var memMapAddr = 0;
             int recordAddr = 0, cap = Math.Min(data.Length, DataCapacity);
             AritechPrinterFunction itemF = AritechPrinterFunction.None;
 
@@ -63,19 +63,19 @@ namespace GarteMex.Logic.Processors
             {
                 if (!(memMapEnm is null) && (i >= memMapEnm.Current))
                 {
-                    itemF = memMap[num = memMapEnm.Current];
+                    itemF = memMap[memMapAddr = memMapEnm.Current];
                     if (!memMapEnm.MoveNext())
                         memMapEnm = null;
                 }
 
-                var sub = GetNumber(i, num);
+                var number = GetNumber(i, memMapAddr);
                 // The count byte sits in a different place for each region: last byte of a zone
                 // header, first byte of a line header.
                 var actCnt = (i < LineAddr ? data[i] : data[i - 3]) * RecSize;
                 var buffer = new byte[actCnt];
                 Buffer.BlockCopy(data, Math.Min(recordAddr, cap - 1), buffer, 0, Math.Min(buffer.Length, Math.Max(0, cap - recordAddr)));
 
-                recs.AddRange(ParseRecordData(buffer, itemF, sub));
+                recs.AddRange(ParseRecordData(buffer, itemF, number));
                 recordAddr += buffer.Length;
             }
 
