@@ -160,9 +160,9 @@ namespace GarteMex.Logic.Processors
             List<byte> data = new List<byte>();
 
             // Get deactive alarm input states.
-            byte[] backup = new byte[AlarmRstSize];
-            for (int i = 0; i < backup.Length; i++)
-                backup[i] = 0xFF;
+            byte[] alarmRstMask = new byte[AlarmRstSize];
+            for (int i = 0; i < alarmRstMask.Length; i++)
+                alarmRstMask[i] = 0xFF;
 
             foreach (Polon4xxxRecord rec in control.Records)
             {
@@ -175,7 +175,7 @@ namespace GarteMex.Logic.Processors
                             // outside 1-128 would index outside the array.
                             int ind = (rec.LedNr - 1) / 8;
                             byte pos = (byte)((rec.LedNr - 1) % 8);
-                            SetBit(ref backup[ind], pos, false);
+                            SetBit(ref alarmRstMask[ind], pos, false);
                         }
                         break;
                     default:
@@ -200,7 +200,7 @@ namespace GarteMex.Logic.Processors
 
                 if (funcNr.Key.Contains(Polon4xxxFunction.None))
                 {
-                    metaData.AddRange(backup);
+                    metaData.AddRange(alarmRstMask);
                     continue;
                 }
 
@@ -319,20 +319,20 @@ namespace GarteMex.Logic.Processors
                 ledState1.Neg, ledState1.FiveHz, ledState1.OneHz, ledState1.Stat,
                 ledState0.Neg, ledState0.FiveHz, ledState0.OneHz, ledState0.Stat));
 
-            bool centralCtrlUlt;
+            bool centralCtrlOut;
             switch (record.Function)
             {
                 case Polon4xxxFunction.CtrlLine:
                 case Polon4xxxFunction.RelayOutput:
                 case Polon4xxxFunction.TechOutput:
-                    centralCtrlUlt = true;
+                    centralCtrlOut = true;
                     break;
                 default:
-                    centralCtrlUlt = false;
+                    centralCtrlOut = false;
                     break;
             }
             byte byte1 = GetByte(
-                    record.Param2.Buzzer, record.Param1.Buzzer, record.Param0.Buzzer, centralCtrlUlt);
+                    record.Param2.Buzzer, record.Param1.Buzzer, record.Param0.Buzzer, centralCtrlOut);
             // Central 1-16 takes the high nibble, buzzers and the control flag the low nibble.
             bytes.Add(byte1 = (byte)(byte1 | (byte)((record.Central - 1) << 4)));
 

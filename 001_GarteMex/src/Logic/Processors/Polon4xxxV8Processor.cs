@@ -109,9 +109,9 @@ namespace GarteMex.Logic.Processors
 
             // Alarm-reset mask, one bit per LED, all set except those of alarm and tech-alarm
             // inputs.
-            byte[] record = new byte[InputNr * RecSize];
-            for (int i = 0; i < record.Length; i++)
-                record[i] = 0xFF;
+            byte[] alarmRstMask = new byte[InputNr * RecSize];
+            for (int i = 0; i < alarmRstMask.Length; i++)
+                alarmRstMask[i] = 0xFF;
 
             foreach (var rec in control.Records)
             {
@@ -122,7 +122,7 @@ namespace GarteMex.Logic.Processors
                         int num = (rec.LedNr - 1) / 8;
                         byte bit = (byte)(((rec.LedNr - 1) % 8));
 
-                        SetBit(ref record[num], bit, false);
+                        SetBit(ref alarmRstMask[num], bit, false);
 
                         break;
                 }
@@ -206,7 +206,7 @@ namespace GarteMex.Logic.Processors
 
             // The mask follows the index regions, and the index and mask are put in front of the
             // records so they start at InputDataAddr.
-            memMap.AddRange(record);
+            memMap.AddRange(alarmRstMask);
             dataElements.InsertRange(0, memMap);
 
             return dataElements.ToArray();
