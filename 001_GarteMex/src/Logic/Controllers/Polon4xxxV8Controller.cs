@@ -91,11 +91,11 @@ namespace GarteMex.Logic.Controllers
             var sectorSize = MemorySectorSize;
             var pageSize = MemoryPageCount;
             var byteSize = MemoryByteCount;
-            // Here page holds the sector index and sect the page index: 0x20100 gives 2, 1, 0.
-            Byte page = (Byte)(address / sectorSize); // в какой сектор записываем
-            Byte sect = (Byte)((address % sectorSize) / pageSize); // начало записи в сектор со страницей
+            // Here sector holds the sector index and page the page index: 0x20100 gives 2, 1, 0.
+            Byte sector = (Byte)(address / sectorSize); // в какой сектор записываем
+            Byte page = (Byte)((address % sectorSize) / pageSize); // начало записи в сектор со страницей
             Byte offset = (Byte)(address % byteSize); // смещение внутри страницы
-			msg.AddRange(new Byte[] { page, sect, offset });
+			msg.AddRange(new Byte[] { sector, page, offset });
 			msg.AddRange(arguments);
 			// контрольная сумма (XOR) по всем байтам, кроме первого, записывается двумя hex-символами
 			var cks = msg.Skip(1).Aggregate((Byte xor, Byte b) => (Byte)(xor ^ b));
