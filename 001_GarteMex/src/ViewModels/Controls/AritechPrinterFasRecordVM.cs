@@ -14,7 +14,7 @@ namespace GarteMex.ViewModels.Controls
     {
         #region Properties declaration
 
-        private static readonly ushort[] ledNrRng = GetRange((ushort)128);
+        private static readonly ushort[] ledNrRng = GetRange(Polon4xxxProcessor.LedNr);
         public static ushort[] LedNrRange => ledNrRng;
 
         /// <summary>
@@ -31,10 +31,10 @@ namespace GarteMex.ViewModels.Controls
         public static Array FunctionRange => funcRng;
 
         
-        private static readonly byte[] centralRng = GetRange((byte)16);
+        private static readonly byte[] centralRng = GetRange(Polon4xxxProcessor.CentralNr);
         public static byte[] CentralRange => centralRng;
 
-        private static readonly ushort[] loopRng = GetRange((ushort)8);
+        private static readonly ushort[] loopRng = GetRange(Polon4xxxProcessor.LoopNr);
         public static ushort[] LoopRange => loopRng;
 
         private static readonly ushort[] elemRng = GetRange(Polon4xxxProcessor.ElementNr);
@@ -451,7 +451,7 @@ namespace GarteMex.ViewModels.Controls
                 record.Number++;
                 record.SubNumber = 1;
             }
-            else if (record.Central < 16) 
+            else if (record.Central < Polon4xxxProcessor.CentralNr) 
             {
                 record.Central++;
                 // Both counters restart at 1 on a new central, to match the 1-based numbering used

@@ -15,7 +15,7 @@ namespace GarteMex.ViewModels.Controls
         /// <summary>
         /// LED numbers 1 to 128.
         /// </summary>
-        private static readonly ushort[] ledNrRng = GetRange((ushort)128);
+        private static readonly ushort[] ledNrRng = GetRange(AritechPrinterProcessor.LedNr);
         public static ushort[] LedNrRange { get { return ledNrRng; } }
 
         private static readonly Array funcRng = Enum.GetValues(typeof(AritechPrinterFunction));

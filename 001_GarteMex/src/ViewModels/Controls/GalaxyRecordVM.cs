@@ -387,7 +387,7 @@ namespace GarteMex.ViewModels.Controls
             }
         }
 
-        private static readonly ushort[] ledNrRng = GetRange((ushort)128);
+        private static readonly ushort[] ledNrRng = GetRange(GalaxyProcessor.LedNr);
         public static ushort[] LedNrRange { get { return ledNrRng; } }
 
         private static readonly Array funcRng = Enum.GetValues(typeof(GalaxyFunction));

@@ -21,7 +21,7 @@ namespace GarteMex.ViewModels.Controls
         private const ushort RIO_COUNT = 16;
         private const ushort GROUP_COUNT = 8;
 
-        private static readonly ushort[] _ledNrRng = GetRange((ushort)128);
+        private static readonly ushort[] _ledNrRng = GetRange(Logic.Processors.GalaxySiaProcessor.LED_NR);
         public static ushort[] LedNrRange => _ledNrRng;
 
         private static readonly Array _funcRng = Enum.GetValues(typeof(GalaxySiaFunction));

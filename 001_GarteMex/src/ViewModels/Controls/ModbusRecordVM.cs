@@ -1,3 +1,4 @@
+using GarteMex.Logic.Processors;
 using GarteMex.Logic.Records;
 
 namespace GarteMex.ViewModels.Controls
@@ -8,7 +9,7 @@ namespace GarteMex.ViewModels.Controls
     /// </summary>
     public class ModbusRecordVM : ControlRecordVM<ModbusRecord>
     {
-        private static readonly ushort[] _ledNrRange = GetRange((ushort)128);
+        private static readonly ushort[] _ledNrRange = GetRange(ModbusProcessor.LedNr);
         public static ushort[] LedNrRange => _ledNrRange;
 
         public ModbusRecordVM(ModbusRecord record) : base(record) { }

@@ -11,14 +11,14 @@ namespace GarteMex.ViewModels.Controls
     /// </summary>
     public class Polon4xxxRecordVM : ControlRecordVM<Polon4xxxRecord>
     {
-        private static readonly ushort[] _ledNrRange = GetRange((ushort)128);
+        private static readonly ushort[] _ledNrRange = GetRange(Polon4xxxProcessor.LedNr);
         /// <summary>
         /// Fallback list for functions that have no number of their own, offering only 1.
         /// </summary>
         private static readonly ushort[] _numberRange = new ushort[]{ 1 };
         private static readonly Array _functionRange = Enum.GetValues(typeof(Polon4xxxFunction));
-        private static readonly byte[] _centralRange = GetRange((byte)16);
-        private static readonly ushort[] _loopRange = GetRange((ushort)8);
+        private static readonly byte[] _centralRange = GetRange(Polon4xxxProcessor.CentralNr);
+        private static readonly ushort[] _loopRange = GetRange(Polon4xxxProcessor.LoopNr);
         private static readonly ushort[] _elementRange = GetRange(Polon4xxxProcessor.ElementNr);
         private static readonly ushort[] _relayOutputRange = GetRange(Polon4xxxProcessor.RelayOutputNr);
         private static readonly ushort[] _ctrlLineRange = GetRange(Polon4xxxProcessor.CtrlLineNr);
@@ -387,7 +387,7 @@ namespace GarteMex.ViewModels.Controls
                 record.Number++;
                 record.SubNumber = 1;
             }
-            else if (record.Central < 16)
+            else if (record.Central < Polon4xxxProcessor.CentralNr)
             {
                 record.Central++;
                 record.Number = record.SubNumber = 1;

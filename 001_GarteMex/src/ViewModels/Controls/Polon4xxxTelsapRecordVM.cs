@@ -16,10 +16,10 @@ namespace GarteMex.ViewModels.Controls
         /// Choice lists are built once per type and shared by every row, so the combo boxes bind to
         /// the same arrays.
         /// </summary>
-        private static readonly ushort[] ledNrRng = GetRange((ushort)128);
+        private static readonly ushort[] ledNrRng = GetRange(Polon4xxxProcessor.LedNr);
         private static readonly Array funcRng = Enum.GetValues(typeof(Polon4xxxTelsapFunction));
-        private static readonly byte[] centralRng = GetRange((byte)16);
-        private static readonly ushort[] loopRng = GetRange((ushort)8);
+        private static readonly byte[] centralRng = GetRange(Polon4xxxTelsapProcessor.CentralNr);
+        private static readonly ushort[] loopRng = GetRange(Polon4xxxTelsapProcessor.LoopNr);
         private static readonly ushort[] elemRng = GetRange(Polon4xxxProcessor.ElementNr);
         public static ushort[] LedNrRange => ledNrRng;
         public static Array FunctionRange => funcRng;
@@ -323,7 +323,7 @@ namespace GarteMex.ViewModels.Controls
                 record.Number++;
                 record.SubNumber = 1;
             }
-            else if (record.Central < 16)
+            else if (record.Central < Polon4xxxTelsapProcessor.CentralNr)
             {
                 record.Central++;
                 record.Number = record.SubNumber = 1;

@@ -10,7 +10,7 @@ namespace GarteMex.ViewModels.Controls
     /// </summary>
     public class SintonyPelcoRecordVM : ControlRecordVM<SintonyPelcoRecord>
     {
-        private static readonly ushort[] _ledNrRng = GetRange((ushort)256);
+        private static readonly ushort[] _ledNrRng = GetRange(SintonyPelcoProcessor.LED_NR);
         private static readonly Array _funcRng = Enum.GetValues(typeof(SintonyPelcoFunction));
         private static readonly ushort[] _numRng = GetRange(SintonyPelcoProcessor.InputCount);
         public static ushort[] LedNrRange => _ledNrRng;
