@@ -13,8 +13,8 @@ namespace GarteMex.ViewModels.Controls
         : ControlRecordVM<SintonyRecord>
     {
         /// <summary>
-        /// GetRange is not shown, so only the upper counts are given here; the same limits 16, 464
-        /// and 154 are written again in Increment and must be changed together with these.
+        /// GetRange is not shown, so only the upper counts are given here; Increment stops at the
+        /// same counts.
         /// </summary>
         private static readonly ushort[] ledNrRng = GetRange(Logic.Processors.SintonyProcessor.LedNr);
         private static readonly ushort[] partitionRng = GetRange(Logic.Processors.SintonyProcessor.PartitionNr);
@@ -353,17 +353,17 @@ namespace GarteMex.ViewModels.Controls
             switch(Function)
             {
                 case SintonyFunction.Partition:
-                    numberMax = 16;
+                    numberMax = Logic.Processors.SintonyProcessor.PartitionNr;
                     break;
                 case SintonyFunction.SubPartition:
-                    numberMax = 16;
-                    subNumberMax = 8;
+                    numberMax = Logic.Processors.SintonyProcessor.PartitionNr;
+                    subNumberMax = Logic.Processors.SintonyProcessor.SubpartitionNr;
                     break;
                 case SintonyFunction.Input:
-                    numberMax = 464;
+                    numberMax = Logic.Processors.SintonyProcessor.InputNr;
                     break;
                 case SintonyFunction.Output:
-                    numberMax = 154;
+                    numberMax = Logic.Processors.SintonyProcessor.OutputNr;
                     break;
             }
             
