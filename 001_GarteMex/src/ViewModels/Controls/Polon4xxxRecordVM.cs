@@ -35,8 +35,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -99,8 +98,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -129,8 +127,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -154,8 +151,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -174,8 +170,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -189,8 +184,7 @@ namespace GarteMex.ViewModels.Controls
             }
             set
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -209,8 +203,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -243,8 +236,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.AlarmInput: return false;
                 }
@@ -273,8 +265,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.AlarmInput: return false;
                 }
@@ -303,10 +294,9 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
                 // Only functions that have a third parameter unlock it, and that parameter's label
                 // is set in Param2Label.
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxFunction.TechInput:
                     case Polon4xxxFunction.TechInputAlarm:
@@ -321,8 +311,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = record.Function;
-                switch (function)
+                switch (record.Function)
                 {
                     case Polon4xxxFunction.AlarmInput: return Resources.Fire;
                 }
@@ -333,8 +322,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = record.Function;
-                switch (function)
+                switch (record.Function)
                 {
                     case Polon4xxxFunction.AlarmInput: return Resources.Failure;
                 }
@@ -345,8 +333,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = record.Function;
-                switch (function)
+                switch (record.Function)
                 {
                     case Polon4xxxFunction.CtrlLine: return Resources.Activation;
                     case Polon4xxxFunction.RelayOutput: return Resources.Relay;

@@ -33,7 +33,6 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
                 return new ushort[] { 1 };
             }
         }
@@ -93,8 +92,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxTelsapFunction.AlarmInput:
                     case Polon4xxxTelsapFunction.FireSecondDegree: return false;
@@ -119,8 +117,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     // Loop and element are an address only for AlarmInput; all other functions
                     // keep them locked.
@@ -144,8 +141,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxTelsapFunction.AlarmInput: return false;
                 }
@@ -156,7 +152,6 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
                 // No Telsap function uses a separate number field, so it always shows 1 and the
                 // setter only raises the notification.
                 return 1;
@@ -170,7 +165,6 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
                 return true;
             }
         }
@@ -196,8 +190,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxTelsapFunction.AlarmInput:
                     case Polon4xxxTelsapFunction.FireSecondDegree: return false;
@@ -227,8 +220,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case Polon4xxxTelsapFunction.AlarmInput: return false;
                 }
@@ -257,7 +249,6 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
                 return true;
             }
         }
@@ -267,8 +258,7 @@ namespace GarteMex.ViewModels.Controls
             {
                 // Labels read record.Function directly; the result is the same as reading the
                 // Function property.
-                var function = record.Function;
-                switch (function)
+                switch (record.Function)
                 {
                     case Polon4xxxTelsapFunction.AlarmInput: return Resources.Fire;
                     case Polon4xxxTelsapFunction.FireSecondDegree: return Resources.FireSecondDegree;
@@ -281,8 +271,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = record.Function;
-                switch (function)
+                switch (record.Function)
                 {
                     case Polon4xxxTelsapFunction.AlarmInput: return Resources.Failure;
                 }
@@ -293,7 +282,6 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = record.Function;
                 return PARAM_EMPTY_STR;
             }
         }
@@ -308,8 +296,7 @@ namespace GarteMex.ViewModels.Controls
             // With limit at 1, SubNumber never advances here, so each step moves Number up to
             // numLimit.
             ushort numLimit = 1, limit = 1;
-            var function = record.Function;
-            switch (function)
+            switch (record.Function)
             {
                 // Only AlarmInput steps through inputs; every other function goes straight from
                 // central to central.

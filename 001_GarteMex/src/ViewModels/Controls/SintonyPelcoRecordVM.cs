@@ -45,8 +45,7 @@ namespace GarteMex.ViewModels.Controls
         {
             get
             {
-                var function = Function;
-                switch (function)
+                switch (Function)
                 {
                     case SintonyPelcoFunction.Input: return false;
                 }
