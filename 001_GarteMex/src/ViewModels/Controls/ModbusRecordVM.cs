@@ -25,8 +25,7 @@ namespace GarteMex.ViewModels.Controls
         public override ControlRecordVM Clone()
         {
             var record = (ModbusRecord)this.record.Clone();
-            var vm = new ModbusRecordVM(record);
-            return vm;
+            return new ModbusRecordVM(record);
         }
 
     }
