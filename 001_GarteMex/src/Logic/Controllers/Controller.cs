@@ -18,7 +18,7 @@ namespace GarteMex.Logic.Controllers
 	public abstract class Controller : IController, IDisposable
 	{
 		/// <summary>
-		/// Declared but not used in the code shown.
+		/// Declared but not used.
 		/// </summary>
 		private static readonly object _dataExchangeSec = new object();
 		#region Events

@@ -13,8 +13,7 @@ namespace GarteMex.ViewModels.Controls
         : ControlRecordVM<SintonyRecord>
     {
         /// <summary>
-        /// GetRange is not shown, so only the upper counts are given here; Increment stops at the
-        /// same counts.
+        /// GetRange takes only the upper counts here; Increment stops at the same counts.
         /// </summary>
         private static readonly ushort[] ledNrRng = GetRange(Logic.Processors.SintonyProcessor.LedNr);
         private static readonly ushort[] partitionRng = GetRange(Logic.Processors.SintonyProcessor.PartitionNr);
